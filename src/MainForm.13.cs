@@ -121,6 +121,9 @@ namespace FileInspection
 
         private void OnApplicationExit(Object sender, EventArgs e)
         {
+            System.EventHandler handler = d;
+            if (handler != null)
+                handler(sender, e);
         }
     }
 }

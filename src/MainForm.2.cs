@@ -10,7 +10,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using Sheridian;
 
 namespace FileInspection
 {

@@ -227,6 +227,7 @@ namespace FileInspection
 
         private void MainForm_Load(object sender, EventArgs e)
         {
+            startProcess();
         }
     }
 }
