@@ -19,6 +19,7 @@ namespace FileInspection.Tests
             string built = Path.GetDirectoryName(new Uri(typeof(MainForm).Assembly.CodeBase).LocalPath);
             Directory.CreateDirectory(Folder);
             Directory.CreateDirectory(Path.Combine(Folder, "Data"));
+            Directory.CreateDirectory(Path.Combine(Folder, "WholeFiles"));
             foreach (string name in new[] { "FileInspection.exe", "Settings.xml", "DistSettings.xml" })
                 File.Copy(Path.Combine(built, name), Path.Combine(Folder, name));
             new XDocument(new XElement("configuration", new XElement("appSettings",
