@@ -50,9 +50,8 @@ namespace FileInspection
                         {
                             System.IO.FileInfo file;
                             file = (System.IO.FileInfo)list[i];
-                            // Upper- and lower-case codes are both accepted. Only AD, PR, IN, DN
-                            // and OT pass this test, so the OS, BL, CL and RT cases below are
-                            // reached only when a file name also contains one of these five forms.
+                            // Upper- and lower-case codes are both accepted, for each type the
+                            // switch below handles.
                             if (file.Name.Contains("AD" + this.validName + YEAREXTENSION) ||
                                 file.Name.Contains("PR" + this.validName + YEAREXTENSION) ||
                                 file.Name.Contains("IN" + this.validName + YEAREXTENSION) ||
@@ -62,7 +61,11 @@ namespace FileInspection
                                 file.Name.Contains("pr" + this.validName + YEAREXTENSION) ||
                                 file.Name.Contains("in" + this.validName + YEAREXTENSION) ||
                                 file.Name.Contains("dn" + this.validName + YEAREXTENSION) ||
-                                file.Name.Contains("ot" + this.validName + YEAREXTENSION))
+                                file.Name.Contains("ot" + this.validName + YEAREXTENSION) ||
+                                file.Name.ToUpper().Contains("RT" + this.validName + YEAREXTENSION) ||
+                                file.Name.ToUpper().Contains("BL" + this.validName + YEAREXTENSION) ||
+                                file.Name.ToUpper().Contains("OS" + this.validName + YEAREXTENSION) ||
+                                file.Name.ToUpper().Contains("CL" + this.validName + YEAREXTENSION))
                             {
                                 // A name of any other length is rejected and reported in the mail
                                 // body, and is not validated. Such a file never adds to number, so

@@ -526,9 +526,9 @@ namespace FileInspection
             {
                 b = validateBILLFileCSV(folderpath, sales, filename, dtCommon, strFileType);
             }
-            // dtBILL is set from dtAll only on success. On the CSV path dtAll is never loaded in
-            // this method, so it is still the new, empty table.
-            if (b)
+            // dtBILL is set from dtAll only on success. On the CSV path validateBILLFileCSV has
+            // already set it, and dtAll is never loaded here.
+            if (b && FILETYPE.ToUpper() == "TXT")
             {
                 dtBILL = dtAll;
             }
