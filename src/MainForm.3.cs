@@ -762,6 +762,8 @@ namespace FileInspection
                                 }
                             }
 
+                            if (SENDMAILFLAG == "YES" && MailErrorBody.Trim() != string.Empty)
+                                sendMail(TOEMAILID, VERIFIEDFOLDERPATH, COMPANYALIAS + " Error Log " + System.DateTime.Now.ToString(), MailErrorBody);
 
                             txtToDt.WriteToLogFile("MainForm_Load ", "Inspection Ended" + System.Environment.NewLine);
                         }
