@@ -525,16 +525,19 @@ namespace FileInspection
 
                                         // Having enough files is not sufficient on its own. The
                                         // count is taken again below using the distributor's own
-                                        // sequence list in the naming 2 form, whatever FILENAMING
-                                        // is set to, and files are only imported if that count
-                                        // also reaches TOTALFILES. Convert.ToInt32 throws if
-                                        // TOTALFILES is not numeric.
+                                        // sequence list, in the naming 1 form for FILENAMING 1 and
+                                        // in the naming 2 form otherwise, and files are only
+                                        // imported if that count also reaches TOTALFILES.
+                                        // Convert.ToInt32 throws if TOTALFILES is not numeric.
                                         if (noOfFiles >= Convert.ToInt32(TOTALFILES))// Get from Settings
                                         {
                                             noOfFiles = 0;
                                             for (int i = 0; i < strArrFileSequenceDist.Length; i++)
                                             {
-                                                noOfFiles = noOfFiles + di.GetFiles(COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[i] + "." + FILEEXTENSION).Length;
+                                                if (FILENAMING == "1")
+                                                    noOfFiles = noOfFiles + di.GetFiles(strArrFileSequenceDist[i] + validName + YEAREXTENSION + "??." + FILEEXTENSION).Length;
+                                                else
+                                                    noOfFiles = noOfFiles + di.GetFiles(COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[i] + "." + FILEEXTENSION).Length;
                                             }
 
                                             if (noOfFiles >= Convert.ToInt32(TOTALFILES))
