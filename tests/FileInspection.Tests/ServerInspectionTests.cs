@@ -1,0 +1,74 @@
+using System.IO;
+using Xunit;
+using static FileInspection.Tests.SampleFiles;
+
+namespace FileInspection.Tests
+{
+    /// <summary>Server-side passes against the SQL Server stand-in.</summary>
+    public class ServerInspectionTests
+    {
+        [Theory]
+        [InlineData("row", "Settings does not Exist :PRUNKLimit, ")]
+        [InlineData("table", "Settings does not Exist :Table:SPLITFILEINFO, ")]
+        [InlineData("folder", "Folder does not Exist :,")]
+        public void MissingSettingTableOrFolderStopsThePass(string missing, string line)
+        {
+            using (SqlServerStandIn database = new SqlServerStandIn())
+            using (ProgramRun run = new ProgramRun(database.ConnectionString))
+            {
+                ServerSide.Use(run, database);
+                ServerSide.Distributor(database, "000000000000007", "D001", "Dist Seven", 1, 3, "PR", "1", 1);
+                run.WriteFile("Import/RECEIVE/PR072401.txt", Product("TXT", "P001", "Soap"));
+                if (missing == "row")
+                    database.Execute("delete from SETTINGS where ID = 'PRUNKLimit'");
+                else if (missing == "table")
+                    database.Execute("drop table SPLITFILEINFO");
+                else
+                {
+                    Directory.Delete(run.PathOf("Rejected"));
+                    line += run.PathOf("Rejected");
+                }
+                Assert.Equal(0, run.Run());
+                Assert.Contains(line, run.Log);
+                Assert.DoesNotContain("Inspection Started", run.Log);
+                Assert.True(File.Exists(run.PathOf("Import/RECEIVE/PR072401.txt")));
+            }
+        }
+
+        [Theory]
+        [InlineData("1", "TXT")]
+        [InlineData("2", "CSV")]
+        public void ActiveDistributorsAndTheCompanyFilesAreInspected(string naming, string fileType)
+        {
+            using (SqlServerStandIn database = new SqlServerStandIn())
+            using (ProgramRun run = new ProgramRun(database.ConnectionString))
+            {
+                ServerSide.Use(run, database);
+                string sequence = naming == "1" ? "PR,IN" : "PRODUCT,SALE";
+                int type = fileType == "TXT" ? 1 : 2, extension = fileType == "TXT" ? 3 : 4;
+                run.Setting("CHECKFILESEQUENCE", sequence);
+                run.Setting("TOTALFILES", "2");
+                run.Setting("SPLITFILEPERIOD", "");
+                ServerSide.Distributor(database, "000000000000007", "D001", "Dist Seven", type, extension, sequence, naming, 2);
+                ServerSide.Distributor(database, "000000000000008", "D002", "Dist Eight", type, extension, sequence, naming, 2);
+                ServerSide.Distributor(database, "000000000000009", "D003", "Dist Nine", 5, extension, sequence, naming, 2);
+                ServerSide.Distributor(database, "000000000000000", "", "", 1, 3, "CP", "3", 1);
+                string product = naming == "1" ? "PR072401." : "ACME_D001_PRODUCT.", sale = naming == "1" ? "IN072401." : "ACME_D001_SALE.";
+                run.WriteFile("Import/RECEIVE/" + product + fileType.ToLower(), Product(fileType, "P001", "Soap"));
+                run.WriteFile("Import/RECEIVE/" + sale + fileType.ToLower(), Sale(fileType, "V1", "05/04/2024", "R001", "P001"));
+                run.WriteFile("Import/RECEIVE/" + (naming == "1" ? "PR082401." : "ACME_D002_PRODUCT.") + fileType.ToLower(), Product(fileType, "P001", "Soap"));
+                run.WriteFile("Import/RECEIVE/ACME_CMP001_CP.txt", Sale("TXT", "C1", "05/04/2024", "S001", "P001"));
+
+                Assert.Equal(0, run.Run());
+                Assert.Contains("Dist Seven : D001 Inspection Started", run.Log);
+                Assert.Contains(naming == "1" ? "Perfect IN file" : "Perfect SALE file", run.Log);
+                Assert.True(File.Exists(run.PathOf("Inspected/" + sale + fileType.ToLower())));
+                Assert.Contains(naming == "1" ? "IN08*." + fileType.ToLower() + " file not present" : "ACME_D002_SALE.csv file not present", run.Log);
+                Assert.Contains("FILETYPE not specified for D003, Can Not Inspect File", run.Log);
+                Assert.Contains("Perfect COMPANY PURCHASE file", run.Log);
+                Assert.True(File.Exists(run.PathOf("WholeFiles/ACME_CMP001_CP.txt")));
+                Assert.Equal(2, database.Rows("select * from FileWiseHashCode where DistributorId = '000000000000007'").Count);
+            }
+        }
+    }
+}

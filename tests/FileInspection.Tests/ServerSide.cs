@@ -1,0 +1,47 @@
+using System.Diagnostics;
+using System.IO;
+
+namespace FileInspection.Tests
+{
+    /// <summary>
+    /// A server-side setup: the SETTINGS rows and folders the program checks, with the import
+    /// folder's RECEIVE and Receive spellings (both used by the code) naming one folder.
+    /// </summary>
+    public static class ServerSide
+    {
+        public static string Receive(ProgramRun run)
+        {
+            return run.PathOf("Import/RECEIVE");
+        }
+
+        public static void Use(ProgramRun run, SqlServerStandIn database)
+        {
+            Directory.CreateDirectory(Receive(run));
+            Process.Start("ln", "-s RECEIVE \"" + run.PathOf("Import/Receive") + "\"").WaitForExit();
+            Directory.CreateDirectory(run.PathOf("Inspected"));
+            Directory.CreateDirectory(run.PathOf("Rejected"));
+            string[,] settings =
+            {
+                { "FIRSTSPLITIMP", "False" }, { "IFIToolEXEPath", "" }, { "DateFormat", "dd/MM/yyyy" },
+                { "LOGFILEMAILID", "ops@example.com" }, { "ADUNKLimit", "0" }, { "PRUNKLimit", "0" },
+                { "IMPORTPATH", run.PathOf("Import") }, { "InspectedFilePath", run.PathOf("Inspected") },
+                { "RECEIVEPATH", Receive(run) }, { "ApprovalRequired", "False" }, { "IsDifferentialImport", "False" },
+                { "RejectedFilePath", run.PathOf("Rejected") }, { "CMP_PRIMARYFILE", "CMP001" }
+            };
+            for (int i = 0; i < settings.GetLength(0); i++)
+                database.Execute("insert into SETTINGS values (?, ?)", settings[i, 0], settings[i, 1]);
+            run.Setting("IMPORTAT", "SERVER");
+            run.Setting("FOLDERPATH", Receive(run));
+        }
+
+        /// <summary>An active distributor and its DistributorFileTypeSettings row (file type ids of FileTypeMaster).</summary>
+        public static void Distributor(SqlServerStandIn database, string id, string erpCode, string name, int fileType, int extension,
+            string sequence, string naming, int files)
+        {
+            if (id != "000000000000000")
+                database.Execute("insert into PDistributor values (?, ?, ?, 1)", id, erpCode, name);
+            database.Execute("insert into DistributorFileTypeSettings (DistributorId, FileType, FileExtension, FileSequence, NamingConvension, NoOfFiles, DateFormat) values (?, ?, ?, ?, ?, ?, 'dd/MM/yyyy')",
+                id, fileType, extension, sequence, naming, files);
+        }
+    }
+}
