@@ -56,10 +56,18 @@ namespace FileInspection
 
                 streamWriter = new StreamWriter(fileStream);
 
-                string filter = " voucherdate >= '" + thru.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and " +
-                                " voucherdate <= '" + tempDate.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "'";
+                // The dates are compared as dates: the text voucherdate is in DISTDATEFORMAT (a bill
+                // in dd/MM/yyyy), whose day-first text does not sort by date.
+                if (!distData.Columns.Contains("DateStr"))
+                {
+                    distData.Columns.Add("DateStr", typeof(DateTime));
+                    foreach (DataRow dr in distData.Rows)
+                        dr["DateStr"] = DateTime.ParseExact(dr["voucherdate"].ToString(), new[] { DISTDATEFORMAT, "dd/MM/yyyy" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
+                }
+                string filter = " DateStr >= #" + thru.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# and " +
+                                " DateStr <= #" + tempDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#";
 
-                var dataView = new DataView(distData, filter, "voucherdate", DataViewRowState.CurrentRows);
+                var dataView = new DataView(distData, filter, "DateStr", DataViewRowState.CurrentRows);
                 DataTable distPartialData = dataView.ToTable();
 
 

@@ -138,8 +138,8 @@ namespace FileInspection
 
         /// <summary>
         /// This works like returnTable, but the connection reads the file as UNICODE and the BL
-        /// branch drops rows with no voucher number and returns its dates as yyyy-mm-dd. In Jet's
-        /// FORMAT, "mm" is the month. Note that there is no MaxScanRows setting, so type guessing
+        /// branch drops rows with no voucher number and returns paymentdate as yyyy-mm-dd, keeping
+        /// Voucherdate as written, as the bill split reads it. In Jet's FORMAT, "mm" is the month. Note that there is no MaxScanRows setting, so type guessing
         /// uses the driver's default row scan.
         /// </summary>
         public DataTable returnTableUnicode(string dirName, string fileName, string distid, string Selection, string DISTDATEFORMAT)
@@ -163,7 +163,7 @@ namespace FileInspection
                 else if (Selection.StartsWith("SU"))
                     sqlStr = "SELECT ltrim(rtrim(code)) as code,ltrim(rtrim(name)) as name,ltrim(rtrim(licencetype)) as licencetype,ltrim(rtrim(licncenumber)) as licncenumber FROM [" + fileName + "] where code + name is not null ";
                 else if (Selection.StartsWith("BL"))
-                    sqlStr = "SELECT ltrim(rtrim(Vouchernumber)) as Vouchernumber,FORMAT(Voucherdate,'yyyy-mm-dd') as Voucherdate,ltrim(rtrim(invoiceAmount)) as invoiceAmount,ltrim(rtrim(paymentmode)) as paymentmode,paymentrefno,FORMAT(paymentdate,'yyyy-mm-dd') as paymentdate,paymentamount,bankname,discountamount FROM [" + fileName + "] where vouchernumber is not null ";
+                    sqlStr = "SELECT ltrim(rtrim(Vouchernumber)) as Vouchernumber,Voucherdate,ltrim(rtrim(invoiceAmount)) as invoiceAmount,ltrim(rtrim(paymentmode)) as paymentmode,paymentrefno,FORMAT(paymentdate,'yyyy-mm-dd') as paymentdate,paymentamount,bankname,discountamount FROM [" + fileName + "] where vouchernumber is not null ";
                 else if (Selection.StartsWith("OS"))
                     sqlStr = "SELECT ltrim(rtrim(code)) as code, Outstanding, OutstandingAsOnDate FROM [" + fileName + "] where code is not null ";
                 else if (Selection.StartsWith("CL"))

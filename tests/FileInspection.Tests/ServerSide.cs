@@ -32,16 +32,19 @@ namespace FileInspection.Tests
                 database.Execute("insert into SETTINGS values (?, ?)", settings[i, 0], settings[i, 1]);
             run.Setting("IMPORTAT", "SERVER");
             run.Setting("FOLDERPATH", Receive(run));
+            // Absolute: Mono maps the code's backslashes in File.Move only on absolute paths.
+            run.Setting("VERIFIEDFOLDERPATH", run.PathOf("Verified"));
+            run.Setting("WHOLEFILEFOLDERPATH", run.PathOf("WholeFiles"));
         }
 
         /// <summary>An active distributor and its DistributorFileTypeSettings row (file type ids of FileTypeMaster).</summary>
         public static void Distributor(SqlServerStandIn database, string id, string erpCode, string name, int fileType, int extension,
-            string sequence, string naming, int files)
+            string sequence, string naming, int files, string dateFormat = "dd/MM/yyyy")
         {
             if (id != "000000000000000")
                 database.Execute("insert into PDistributor values (?, ?, ?, 1)", id, erpCode, name);
-            database.Execute("insert into DistributorFileTypeSettings (DistributorId, FileType, FileExtension, FileSequence, NamingConvension, NoOfFiles, DateFormat) values (?, ?, ?, ?, ?, ?, 'dd/MM/yyyy')",
-                id, fileType, extension, sequence, naming, files);
+            database.Execute("insert into DistributorFileTypeSettings (DistributorId, FileType, FileExtension, FileSequence, NamingConvension, NoOfFiles, DateFormat) values (?, ?, ?, ?, ?, ?, ?)",
+                id, fileType, extension, sequence, naming, files, dateFormat);
         }
     }
 }
