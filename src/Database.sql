@@ -10,7 +10,9 @@ CREATE TABLE PDistributor (
     DistributorId varchar(15) PRIMARY KEY,
     ERPCODE varchar(50),
     Distributor varchar(200),
-    IsActive int
+    IsActive int,
+    UPCFromTextFile bit,
+    UnitFromVolume bit
 );
 
 CREATE TABLE FileTypeMaster (
@@ -25,9 +27,7 @@ CREATE TABLE DistributorFileTypeSettings (
     FileSequence varchar(500),
     NamingConvension varchar(5),
     NoOfFiles int,
-    DateFormat varchar(20),
-    UPCFromTextFile bit,
-    UnitFromVolume bit
+    DateFormat varchar(20)
 );
 
 -- Column order is the order of the program's "insert into FileWiseHashCode values (...)".
@@ -50,6 +50,118 @@ CREATE TABLE FileWiseHashCode (
     ApprovalTime datetime,
     IsReSent bit,
     HasPostDatedData bit
+);
+
+-- The sales tables read by the first-time split (FIRSTSPLITIMP=True), with the items they link to.
+CREATE TABLE PItem (
+    ItemId int PRIMARY KEY,
+    bpc int,
+    Volume float
+);
+
+CREATE TABLE PItemCompetition (
+    ItemId int PRIMARY KEY,
+    bpc int,
+    Volume float
+);
+
+CREATE TABLE ItemLink (
+    DistributorId varchar(15),
+    Code varchar(50),
+    TargetId int,
+    Status varchar(1),
+    UnitFromVolume bit,
+    QuantityInCase bit
+);
+
+CREATE TABLE Sales (
+    DistributorId varchar(15),
+    ItemId int,
+    ItemCode varchar(50),
+    Vouchernumber varchar(50),
+    VoucherDate datetime,
+    CustomerCode varchar(50),
+    SaleQuantity float,
+    FreeQuantity float,
+    ChalanNumber varchar(50),
+    ChalanDate datetime,
+    txtBPC int,
+    PriceToStockiest float
+);
+
+CREATE TABLE CompetitionSales (
+    DistributorId varchar(15),
+    ItemId int,
+    ItemCode varchar(50),
+    Vouchernumber varchar(50),
+    VoucherDate datetime,
+    CustomerCode varchar(50),
+    SaleQuantity float,
+    FreeQuantity float,
+    ChalanNumber varchar(50),
+    ChalanDate datetime,
+    txtBPC int,
+    PriceToStockiest float
+);
+
+CREATE TABLE Purchases (
+    DistributorId varchar(15),
+    ItemId int,
+    ItemCode varchar(50),
+    Vouchernumber varchar(50),
+    VoucherDate datetime,
+    SupplierCode varchar(50),
+    PurchaseQuantity float,
+    FreeQuantity float,
+    BillNumber varchar(50),
+    BillDate datetime,
+    txtBPC int,
+    PriceToStockiest float
+);
+
+CREATE TABLE CompetitionPurchases (
+    DistributorId varchar(15),
+    ItemId int,
+    ItemCode varchar(50),
+    Vouchernumber varchar(50),
+    VoucherDate datetime,
+    SupplierCode varchar(50),
+    PurchaseQuantity float,
+    FreeQuantity float,
+    BillNumber varchar(50),
+    BillDate datetime,
+    txtBPC int,
+    PriceToStockiest float
+);
+
+CREATE TABLE OtherTransaction (
+    DistributorId varchar(15),
+    ItemId int,
+    ItemCode varchar(50),
+    Vouchernumber varchar(50),
+    VoucherDate datetime,
+    CustomerCode varchar(50),
+    SaleQuantity float,
+    FreeQuantity float,
+    ChalanNumber varchar(50),
+    ChalanDate datetime,
+    txtBPC int,
+    PriceToStockiest float
+);
+
+CREATE TABLE CompetitionOtherTransaction (
+    DistributorId varchar(15),
+    ItemId int,
+    ItemCode varchar(50),
+    Vouchernumber varchar(50),
+    VoucherDate datetime,
+    CustomerCode varchar(50),
+    SaleQuantity float,
+    FreeQuantity float,
+    ChalanNumber varchar(50),
+    ChalanDate datetime,
+    txtBPC int,
+    PriceToStockiest float
 );
 
 CREATE TABLE SPLITFILEINFO (

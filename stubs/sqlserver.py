@@ -4,13 +4,14 @@
 It speaks the part of TDS 4.2 that FreeTDS's ODBC driver uses with TDS_Version=4.2 (plain SQL
 batches, with the ODBC '?' values already written into the text) and hands each statement to
 SQLite, turning only the T-SQL forms the program sends into SQLite's: top N, getdate(),
-CONVERT(varchar(n), x, 120), dbo.fnformatdate, exec [procedure], INFORMATION_SCHEMA.TABLES and
-sys.procedures. The tables come from src/Database.sql; prUpdateFileImportApproval, the server's own
+CONVERT(varchar(n), x, 120), cast(x as numeric(p,s)) and cast(x as varchar), 'dd/MMM/yyyy' dates,
+dbo.fnformatdate, exec [procedure], INFORMATION_SCHEMA.TABLES and sys.procedures. The tables come from src/Database.sql; prUpdateFileImportApproval, the server's own
 business, is a plain stand-in.
 
     python3 stubs/sqlserver.py PORT DATABASE_FILE [--schema src/Database.sql] [--verbose]
 """
 import datetime
+import decimal
 import os
 import re
 import socket
@@ -73,8 +74,37 @@ def _convert(args):
     raise ValueError('CONVERT form not supported: %r' % args)
 
 
+def _casts(sql):
+    """cast(x as numeric(p,s)) rounds as SQL Server does; cast(x as varchar) writes numbers as it does."""
+    while True:
+        starts = [m.start() for m in re.finditer(r'\bcast\s*\(', sql, re.I)]
+        if not starts:
+            return sql.replace('CAST_KEPT(', 'CAST(')
+        start = starts[-1]
+        inner, end = _split_args(sql, sql.index('(', start))
+        inner = ','.join(inner)
+        split = list(re.finditer(r'\s+as\s+', inner, re.I))[-1]
+        value, target = inner[:split.start()], inner[split.end():].strip()
+        numeric = re.match(r'(numeric|decimal)\s*\(\s*\d+\s*,\s*(\d+)\s*\)', target, re.I)
+        if numeric:
+            text = 'tsql_numeric(%s, %s)' % (value, numeric.group(2))
+        elif re.match(r'n?varchar\b', target, re.I):
+            text = 'tsql_varchar(%s)' % value
+        else:
+            text = 'CAST_KEPT(%s AS %s)' % (value, target)
+        sql = sql[:start] + text + sql[end:]
+
+
+def _date_literal(match):
+    date = datetime.datetime.strptime(match.group(1) + ' ' + match.group(2).title() + ' ' + match.group(3), '%d %b %Y')
+    return "'%s'" % date.strftime('%Y-%m-%d %H:%M:%S')
+
+
 def translate(sql):
     sql = re.sub(r'\bdbo\.', '', sql, flags=re.I)
+    # A 'dd/MMM/yyyy' text compared with a datetime column is a date, as SQL Server reads it.
+    sql = re.sub(r"'(\d{1,2})[-/ .]([A-Za-z]{3})[-/ .](\d{4})'", _date_literal, sql)
+    sql = _casts(sql)
     sql = re.sub(r'\bgetdate\s*\(\s*\)', "datetime('now','localtime')", sql, flags=re.I)
     sql = _rewrite_calls(sql, 'CONVERT', _convert)
     top = re.search(r'\bselect\s+top\s+(\d+)\s', sql, re.I)
@@ -121,6 +151,18 @@ def fnformatdate(value, pattern):
     return out
 
 
+def tsql_numeric(value, scale):
+    if value is None:
+        return None
+    return str(decimal.Decimal(repr(value)).quantize(decimal.Decimal(1).scaleb(-scale), rounding=decimal.ROUND_HALF_UP))
+
+
+def tsql_varchar(value):
+    if isinstance(value, float) and value.is_integer():
+        return str(int(value))
+    return None if value is None else str(value)
+
+
 def parse_date(value):
     text = str(value).strip()
     for form in ('%Y-%m-%d %H:%M:%S', '%Y-%m-%d %H:%M:%S.%f', '%Y-%m-%d', '%d/%b/%Y', '%d-%b-%Y', '%d/%m/%Y',
@@ -138,6 +180,8 @@ class Database:
         fresh = not os.path.exists(path)
         self.db = sqlite3.connect(path, isolation_level=None, check_same_thread=False)
         self.db.create_function('fnformatdate', 2, fnformatdate)
+        self.db.create_function('tsql_numeric', 2, tsql_numeric)
+        self.db.create_function('tsql_varchar', 1, tsql_varchar)
         if fresh and schema:
             with open(schema) as f:
                 self.db.executescript(f.read())
