@@ -545,21 +545,8 @@ namespace System.Data.OleDb
             if (Peek() == "=")
             {
                 Next();
-                Expression right = ParseSum();
-                Evaluator l = left.Eval, r = right.Eval;
-                return new Expression
-                {
-                    Type = typeof(bool),
-                    Eval = row =>
-                    {
-                        object a = l(row), b = r(row);
-                        if (a == null || b == null)
-                            return null;
-                        if (a is double && b is double)
-                            return (double)a == (double)b;
-                        return string.Equals(Text(a), Text(b), StringComparison.OrdinalIgnoreCase);
-                    }
-                };
+                return Binary(left, ParseSum(), typeof(bool), (a, b) => a is double && b is double
+                    ? (object)((double)a == (double)b) : string.Equals(Text(a), Text(b), StringComparison.OrdinalIgnoreCase));
             }
             if (IsWord(Peek(), "is"))
             {
@@ -574,7 +561,7 @@ namespace System.Data.OleDb
             return left;
         }
 
-        // sum := primary ('+' primary)*; text joins, numbers add, NULL on either side gives NULL.
+        // sum := primary ('+' primary)*; text joins, numbers add.
         Expression ParseSum()
         {
             Expression left = ParsePrimary();
@@ -582,23 +569,26 @@ namespace System.Data.OleDb
             {
                 Next();
                 Expression right = ParsePrimary();
-                Evaluator l = left.Eval, r = right.Eval;
                 bool numbers = left.Type == typeof(double) && right.Type == typeof(double);
-                left = new Expression
-                {
-                    Type = numbers ? typeof(double) : typeof(string),
-                    Eval = row =>
-                    {
-                        object a = l(row), b = r(row);
-                        if (a == null || b == null)
-                            return null;
-                        if (a is double && b is double)
-                            return (double)a + (double)b;
-                        return Text(a) + Text(b);
-                    }
-                };
+                left = Binary(left, right, numbers ? typeof(double) : typeof(string), (a, b) => a is double && b is double
+                    ? (object)((double)a + (double)b) : Text(a) + Text(b));
             }
             return left;
+        }
+
+        // A binary operator: NULL on either side gives NULL.
+        static Expression Binary(Expression left, Expression right, Type type, Func<object, object, object> apply)
+        {
+            Evaluator l = left.Eval, r = right.Eval;
+            return new Expression
+            {
+                Type = type,
+                Eval = row =>
+                {
+                    object a = l(row), b = r(row);
+                    return a == null || b == null ? null : apply(a, b);
+                }
+            };
         }
 
         Expression ParsePrimary()

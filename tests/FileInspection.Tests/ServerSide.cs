@@ -42,7 +42,7 @@ namespace FileInspection.Tests
             string sequence, string naming, int files, string dateFormat = "dd/MM/yyyy")
         {
             if (id != "000000000000000")
-                database.Execute("insert into PDistributor values (?, ?, ?, 1)", id, erpCode, name);
+                database.Execute("insert into PDistributor values (?, ?, ?, 1, 0, 0)", id, erpCode, name);
             database.Execute("insert into DistributorFileTypeSettings (DistributorId, FileType, FileExtension, FileSequence, NamingConvension, NoOfFiles, DateFormat) values (?, ?, ?, ?, ?, ?, ?)",
                 id, fileType, extension, sequence, naming, files, dateFormat);
         }
