@@ -70,5 +70,27 @@ namespace FileInspection.Tests
                 Assert.Equal(2, database.Rows("select * from FileWiseHashCode where DistributorId = '000000000000007'").Count);
             }
         }
+
+        [Fact]
+        public void UnknownCodesWithinTheLimitsPass()
+        {
+            using (SqlServerStandIn database = new SqlServerStandIn())
+            using (ProgramRun run = new ProgramRun(database.ConnectionString))
+            {
+                ServerSide.Use(run, database);
+                database.Execute("update SETTINGS set NAME = '1' where ID in ('ADUNKLimit', 'PRUNKLimit')");
+                run.Setting("CHECKFILESEQUENCE", "PR,AD,IN");
+                run.Setting("TOTALFILES", "3");
+                ServerSide.Distributor(database, "000000000000007", "D001", "Dist Seven", 1, 3, "PR,AD,IN", "1", 3);
+                run.WriteFile("Import/RECEIVE/PR072401.txt", Product("TXT", "P001", "Soap"));
+                run.WriteFile("Import/RECEIVE/AD072401.txt", Retailer("TXT", "R001", "Shop"));
+                run.WriteFile("Import/RECEIVE/IN072401.txt", Sale("TXT", "V1", "05/04/2024", "R001", "P001"), Sale("TXT", "V2", "05/04/2024", "R009", "P009"));
+                Assert.Equal(0, run.Run());
+                Assert.Contains("1 ItemCode will internally get created", run.Log);
+                Assert.Contains("1 CustomerCode will internally get created", run.Log);
+                Assert.Contains("Perfect IN file", run.Log);
+                Assert.Contains("V2,05/04/2024,R009,P009,", File.ReadAllText(run.PathOf("Import/UNKNOWNCODES/D001_Dist Seven_MissingItemCode.csv")));
+            }
+        }
     }
 }
