@@ -139,8 +139,9 @@ namespace FileInspection
         /// <summary>
         /// This works like returnTable, but the connection reads the file as UNICODE and the BL
         /// branch drops rows with no voucher number and returns paymentdate as yyyy-mm-dd, keeping
-        /// Voucherdate as written, as the bill split reads it. In Jet's FORMAT, "mm" is the month. Note that there is no MaxScanRows setting, so type guessing
-        /// uses the driver's default row scan.
+        /// Voucherdate as written, as the bill split reads it. In Jet's FORMAT, "mm" is the month.
+        /// Note that there is no MaxScanRows setting, so type guessing uses the driver's default
+        /// row scan.
         /// </summary>
         public DataTable returnTableUnicode(string dirName, string fileName, string distid, string Selection, string DISTDATEFORMAT)
         {

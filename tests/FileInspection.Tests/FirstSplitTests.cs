@@ -38,10 +38,11 @@ namespace FileInspection.Tests
                     database.Execute("insert into ItemLink values (?, 'P001', 1, '1', 0, 0)", id);
                 }
                 database.Execute("insert into PItem values (1, 12, 1)");
-                database.Execute("insert into Sales values ('000000000000007', 1, 'P001', 'V1', '2024-04-05 00:00:00', 'R001', 5, 0, 'C1', '2024-04-05 00:00:00', 12, 10.5)");
-                database.Execute("insert into Sales values ('000000000000007', 1, 'P001', 'V2', '2024-04-07 00:00:00', 'R002', 12.5, 1, 'C2', null, 12, 10.5)");
-                database.Execute("insert into Sales values ('000000000000008', 1, 'P001', 'V9', '2024-04-05 00:00:00', 'R001', 2.5, 0, 'C9', '2024-04-05 00:00:00', 12, 10.5)");
-                database.Execute("insert into Sales values ('000000000000008', 1, 'P001', 'V8', '2025-04-01 00:00:00', 'R001', 2.5, 0, 'C8', null, 12, 10.5)");
+                string insert = "insert into Sales values (?, 1, 'P001', ?, ?, ?, ?, ?, ?, ?, 12, 10.5)";
+                database.Execute(insert, "000000000000007", "V1", "2024-04-05 00:00:00", "R001", 5, 0, "C1", "2024-04-05 00:00:00");
+                database.Execute(insert, "000000000000007", "V2", "2024-04-07 00:00:00", "R002", 12.5, 1, "C2", null);
+                database.Execute(insert, "000000000000008", "V9", "2024-04-05 00:00:00", "R001", 2.5, 0, "C9", "2024-04-05 00:00:00");
+                database.Execute(insert, "000000000000008", "V8", "2025-04-01 00:00:00", "R001", 2.5, 0, "C8", null);
                 run.WriteFile("Import/RECEIVE/ACME_D001_SALE.TXT", "the whole year's upload");
 
                 Assert.Equal(0, run.Run());

@@ -125,7 +125,7 @@ namespace FileInspection.Tests
                 // The retailer file comes before the sales, so unknown codes are looked up.
                 Distributor(run, database, "PR,AD,IN");
                 string retailer = Retailer("TXT", "R001", "Shop"), sale = Sale("TXT", "V1", "05-04-2024", "R001", "P009");
-                Func<string, int> rows = file => database.Rows("select * from FileWiseHashCode where FileName = '" + file + "'").Count;
+                Func<string, int> rows = file => database.Rows("select * from FileWiseHashCode where FileName = ?", file).Count;
 
                 // 1: P009 is not in the product file, so the sales file is rejected.
                 run.WriteFile("Import/RECEIVE/PR072401.txt", Product("TXT", "P001", "Soap"));

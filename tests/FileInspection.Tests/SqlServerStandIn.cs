@@ -49,13 +49,15 @@ namespace FileInspection.Tests
             }
         }
 
-        public List<object[]> Rows(string sql)
+        public List<object[]> Rows(string sql, params object[] values)
         {
             List<object[]> rows = new List<object[]>();
             using (OdbcConnection connection = new OdbcConnection(ConnectionString))
             using (OdbcCommand command = new OdbcCommand(sql, connection))
             {
                 connection.Open();
+                foreach (object value in values)
+                    command.Parameters.AddWithValue("?", value);
                 using (OdbcDataReader reader = command.ExecuteReader())
                 {
                     while (reader.Read())
