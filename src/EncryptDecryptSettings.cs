@@ -19,13 +19,6 @@ namespace FileInspection
             0x6E, 0x67, 0x73, 0x2D, 0x4B, 0x65, 0x79, 0x2D, 0x32, 0x30, 0x32, 0x36
         };
 
-        TripleDES CreateKey()
-        {
-            TripleDES tdes = new TripleDESCryptoServiceProvider();
-            tdes.Key = settingsKey;
-            return tdes;
-        }
-
         public void SetEncryptSchedular(string filePath)
         {
             XmlDocument xmldoc = new XmlDocument();
@@ -35,7 +28,7 @@ namespace FileInspection
             if (settings == null || settings.LocalName == "EncryptedData")
                 return;
 
-            using (TripleDES tdes = CreateKey())
+            using (TripleDES tdes = new TripleDESCryptoServiceProvider { Key = settingsKey })
             {
                 EncryptedXml eXml = new EncryptedXml(xmldoc);
                 EncryptedData encData = new EncryptedData();
@@ -59,7 +52,7 @@ namespace FileInspection
             EncryptedData edElement = new EncryptedData();
             edElement.LoadXml(encryptedElement);
             EncryptedXml exml = new EncryptedXml();
-            using (TripleDES tdes = CreateKey())
+            using (TripleDES tdes = new TripleDESCryptoServiceProvider { Key = settingsKey })
             {
                 exml.ReplaceData(encryptedElement, exml.DecryptData(edElement, tdes));
             }
