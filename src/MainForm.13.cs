@@ -38,6 +38,12 @@ namespace FileInspection
 
             // Because the loop runs while thru < toDate, a first-of-month start gives twelve
             // passes, the last starting one month before the year ends.
+            // The months are chosen by date: the text voucherdate is in DISTDATEFORMAT (a bill in
+            // dd/MM/yyyy), whose day-first text does not sort by date.
+            distData.Columns.Add("DateStr", typeof(DateTime));
+            foreach (DataRow dr in distData.Rows)
+                dr["DateStr"] = DateTime.ParseExact(dr["voucherdate"].ToString(), new[] { DISTDATEFORMAT, "dd/MM/yyyy" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
+
             for (DateTime thru = fromDate; thru < toDate; thru = thru.AddMonths(1))
             {
                 // This is the last day of the month starting at thru, e.g. thru 1 Feb 2024 gives
@@ -56,14 +62,6 @@ namespace FileInspection
 
                 streamWriter = new StreamWriter(fileStream);
 
-                // The dates are compared as dates: the text voucherdate is in DISTDATEFORMAT (a bill
-                // in dd/MM/yyyy), whose day-first text does not sort by date.
-                if (!distData.Columns.Contains("DateStr"))
-                {
-                    distData.Columns.Add("DateStr", typeof(DateTime));
-                    foreach (DataRow dr in distData.Rows)
-                        dr["DateStr"] = DateTime.ParseExact(dr["voucherdate"].ToString(), new[] { DISTDATEFORMAT, "dd/MM/yyyy" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
-                }
                 string filter = " DateStr >= #" + thru.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# and " +
                                 " DateStr <= #" + tempDate.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#";
 

@@ -168,6 +168,7 @@ namespace System.Data.OleDb
         int position;
         string[] columnNames;
         Type[] columnTypes;
+        int[] columnWidths;
         string dateTimeFormat;
 
         public JetTextQuery(string sql)
@@ -293,7 +294,7 @@ namespace System.Data.OleDb
             }
             columnNames = names.ToArray();
             columnTypes = types.ToArray();
-            section["widths"] = string.Join(",", widths);
+            columnWidths = widths.ToArray();
             string format;
             section.TryGetValue("DateTimeFormat", out format);
             dateTimeFormat = format;
@@ -310,7 +311,6 @@ namespace System.Data.OleDb
             string header;
             schema.TryGetValue("ColNameHeader", out header);
             bool skipHeader = string.Equals(header, "True", StringComparison.OrdinalIgnoreCase);
-            int[] widths = Array.ConvertAll(schema["widths"].Split(','), int.Parse);
             char delimiter = ',';
             if (format.StartsWith("Delimited(", StringComparison.OrdinalIgnoreCase) && format.Length > 11)
                 delimiter = format[10];
@@ -331,7 +331,7 @@ namespace System.Data.OleDb
                     }
                     if (line.Length == 0)
                         continue;
-                    result.Add(fixedLength ? CutFixed(line, widths) : CutDelimited(line, delimiter));
+                    result.Add(fixedLength ? CutFixed(line, columnWidths) : CutDelimited(line, delimiter));
                 }
             }
             return result;

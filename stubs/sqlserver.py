@@ -260,8 +260,8 @@ def column_kind(values):
 
 def encode_result(names, rows):
     kinds = [column_kind([row[i] for row in rows]) for i in range(len(names))]
-    name_bytes = b''.join(bytes([len(n.encode('latin-1', 'replace')[:255])]) + n.encode('latin-1', 'replace')[:255]
-                          for n in names)
+    encoded = [n.encode('latin-1', 'replace')[:255] for n in names]
+    name_bytes = b''.join(bytes([len(n)]) + n for n in encoded)
     out = struct.pack('<BH', 0xA0, len(name_bytes)) + name_bytes
     fmt = b''
     for kind in kinds:
@@ -283,9 +283,7 @@ def encode_result(names, rows):
             elif kind == 'float':
                 out += struct.pack('<Bd', 8, float(value))
             else:
-                if isinstance(value, float) and value.is_integer():
-                    value = int(value)
-                data = str(value).encode('latin-1', 'replace')
+                data = tsql_varchar(value).encode('latin-1', 'replace')
                 out += bytes([16]) + b'\x00' * 24 + struct.pack('<i', len(data)) + data
     return out + token_done(len(rows))
 
