@@ -54,7 +54,7 @@ namespace FileInspection
                     {
                         dt = txtToDt.returnTableUnicode(FOLDERPATH, filename, DIST_ID, selection, DISTDATEFORMAT);
                     }
-                    if (selection == "IN" || selection == "DN" || selection == "OT" || selection == "RT")
+                    if (selection == "IN" || selection == "DN" || selection == "OT" || selection == "RT" || selection == "CP")
                     {
                         //Remove leading header
                         if (dt.Rows.Count > 2)
@@ -335,8 +335,6 @@ namespace FileInspection
                          dt = txtToDt.ReadCSVToTableUNICODE(FOLDERPATH, filename, selection, DISTDATEFORMAT);
                     }
                     
-                    // CP is also treated as transaction data here, though the text branch does not
-                    // handle it.
                     if (selection == "IN" || selection == "DN" || selection == "OT" || selection == "RT" || selection == "CP")
                     {
                         //Modify file name to old file name without .csv extenstion

@@ -195,7 +195,7 @@ namespace FileInspection
                                 // Looks for any earlier hashed file for this day. Only the first
                                 // match is deleted, so if duplicates exist, older hashed copies of
                                 // the same day remain.
-                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*.txt";
+                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] myFile = diP.GetFiles(filename);
                                 if (myFile.Length == 0)
                                 {
@@ -245,8 +245,6 @@ namespace FileInspection
                                 string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
                                 string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
                                 // File.Move fails if a file with the target name already exists.
-                                // The earlier delete removes only a file that matched the search,
-                                // which depends on the search pattern and extension.
                                 File.Move(source, destination);
                                 strData = "";
                             }
@@ -376,7 +374,7 @@ namespace FileInspection
                             foreach (DateTime day in EachDay(dt, lt))
                             {
                                 DateTime dd = day;
-                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*.txt";
+                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] myFile = diP.GetFiles(filename);
                                 if (myFile.Length == 0)
                                 {
@@ -524,7 +522,7 @@ namespace FileInspection
                             foreach (DateTime day in EachDay(dt, lt))
                             {
                                 DateTime dd = day;
-                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*.txt";
+                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] myFile = diP.GetFiles(filename);
                                 if (myFile.Length == 0)
                                 {

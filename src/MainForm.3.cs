@@ -384,7 +384,7 @@ namespace FileInspection
 
                                 while (DtRdr.Read())
                                 {
-
+                                    flagAD = flagPR = flagDN = flagIN = flagOT = flagBL = flagOS = flagCL = flagINReturn = DataflagIN = DataFlagOT = flagCOMDN = IsPostDatedData = false;
                                     distName = DtRdr["distributor"].ToString();
                                     COMPANYALIAS = dtXML.Rows[0]["COMPANYALIAS"].ToString(); // Get from Settings 
                                     DIST_ERPCODE = DtRdr["erpcode"].ToString();

@@ -125,25 +125,26 @@ def translate(sql):
 # ---- the database -------------------------------------------------------------------------------
 
 def fnformatdate(value, pattern):
-    """dbo.fnformatdate(date, format): the date written in a .NET-style pattern."""
+    """dbo.fnformatdate(date, format): the date written in the pattern, read without regard to case
+    as the server's collation does ('mm' is the month)."""
     if value is None or pattern is None:
         return None
     date = parse_date(value)
     if date is None:
         return None
-    tokens = [('yyyy', '%Y'), ('yy', '%y'), ('MMMM', '%B'), ('MMM', '%b'), ('MM', '%m'), ('dd', '%d'),
-              ('HH', '%H'), ('hh', '%I'), ('mm', '%M'), ('ss', '%S'), ('tt', '%p')]
-    out, i = '', 0
+    tokens = [('yyyy', '%Y'), ('yy', '%y'), ('mmmm', '%B'), ('mmm', '%b'), ('mm', '%m'), ('dd', '%d'),
+              ('hh', '%H'), ('ss', '%S'), ('tt', '%p')]
+    out, i, lower = '', 0, pattern.lower()
     while i < len(pattern):
         for token, code in tokens:
-            if pattern.startswith(token, i):
+            if lower.startswith(token, i):
                 out += date.strftime(code)
                 i += len(token)
                 break
         else:
-            if pattern[i] == 'M':
+            if lower[i] == 'm':
                 out += str(date.month)
-            elif pattern[i] == 'd':
+            elif lower[i] == 'd':
                 out += str(date.day)
             else:
                 out += pattern[i]

@@ -12,10 +12,10 @@ namespace FileInspection.Tests
         static string DayFile(ProgramRun run, string pattern)
         {
             string file = Assert.Single(Directory.GetFiles(run.PathOf("Verified"), pattern));
-            string text = File.ReadAllText(file).TrimEnd('\r', '\n');
+            string[] lines = File.ReadAllLines(file);
             using (MD5 md5 = MD5.Create())
-                Assert.EndsWith("_" + string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2"))) + Path.GetExtension(file), file);
-            return text;
+                Assert.EndsWith("_" + string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(string.Concat(lines))).Select(b => b.ToString("x2"))) + Path.GetExtension(file), file);
+            return string.Join("\n", lines);
         }
 
         [Fact]
@@ -43,6 +43,8 @@ namespace FileInspection.Tests
                 database.Execute(insert, "000000000000007", "V2", "2024-04-07 00:00:00", "R002", 12.5, 1, "C2", null);
                 database.Execute(insert, "000000000000008", "V9", "2024-04-05 00:00:00", "R001", 2.5, 0, "C9", "2024-04-05 00:00:00");
                 database.Execute(insert, "000000000000008", "V8", "2025-04-01 00:00:00", "R001", 2.5, 0, "C8", null);
+                database.Execute("insert into PItemCompetition values (1, 12, 1)");
+                database.Execute(insert.Replace("Sales", "CompetitionSales"), "000000000000008", "K1", "2024-04-05 00:00:00", "R001", 3, 0, "C7", "2024-04-05 00:00:00");
                 run.WriteFile("Import/RECEIVE/ACME_D001_SALE.TXT", "the whole year's upload");
 
                 Assert.Equal(0, run.Run());
@@ -50,9 +52,14 @@ namespace FileInspection.Tests
                 Assert.Equal("V1        05/04/2024R001      P001      5         0         C1        05/04/202412 10.5      ", DayFile(run, "IN_7_20240405_*.TXT"));
                 Assert.Equal("V2        07/04/2024R002      P001      13        1         C2                  12 10.5      ", DayFile(run, "IN_7_20240407_*.TXT"));
                 Assert.Equal("", DayFile(run, "IN_7_20240406_*.TXT"));
-                Assert.Equal("\"V9\",\"05/04/2024\",\"R001\",\"P001\",\"2.5000\",\"0\",\"C9\",\"05/04/2024\",\"12\",\"10.50\"", DayFile(run, "IN_8_20240405_*.CSV"));
+                Assert.Equal("\"K1\",\"05/04/2024\",\"R001\",\"P001\",\"3.0000\",\"0\",\"C7\",\"05/04/2024\",\"12\",\"10.50\"\n\"V9\",\"05/04/2024\",\"R001\",\"P001\",\"2.5000\",\"0\",\"C9\",\"05/04/2024\",\"12\",\"10.50\"", DayFile(run, "IN_8_20240405_*.CSV"));
                 Assert.Equal("", DayFile(run, "IN_8_20250331_*.CSV"));
                 Assert.True(File.Exists(run.PathOf("WholeFiles/ACME_D001_SALE.TXT")));
+
+                // A second first split rewrites the day whose rows changed.
+                database.Execute("update Sales set SaleQuantity = 7 where Vouchernumber = 'V1'");
+                Assert.Equal(0, run.Run());
+                Assert.StartsWith("V1        05/04/2024R001      P001      7 ", DayFile(run, "IN_7_20240405_*.TXT"));
             }
         }
     }

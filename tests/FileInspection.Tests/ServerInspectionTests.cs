@@ -72,6 +72,28 @@ namespace FileInspection.Tests
         }
 
         [Fact]
+        public void EachDistributorsSalesAreCheckedOnTheirOwn()
+        {
+            using (SqlServerStandIn database = new SqlServerStandIn())
+            using (ProgramRun run = new ProgramRun(database.ConnectionString))
+            {
+                ServerSide.Use(run, database);
+                run.Setting("CHECKFILESEQUENCE", "PR,IN,AD");
+                run.Setting("TOTALFILES", "3");
+                foreach (string id in new[] { "07", "08" })
+                {
+                    ServerSide.Distributor(database, "0000000000000" + id, "D0" + id, "Dist " + id, 1, 3, "PR,IN,AD", "1", 3);
+                    run.WriteFile("Import/RECEIVE/PR" + id + "2401.txt", Product("TXT", "P001", "Soap"));
+                    run.WriteFile("Import/RECEIVE/IN" + id + "2401.txt", Sale("TXT", "V1", "05/04/2024", "R" + id, "P001"));
+                    run.WriteFile("Import/RECEIVE/AD" + id + "2401.txt", Retailer("TXT", "R" + id, "Shop"));
+                }
+                Assert.Equal(0, run.Run());
+                Assert.Equal(2, run.Log.Split(new[] { "Perfect IN file" }, System.StringSplitOptions.None).Length - 1);
+                Assert.True(File.Exists(run.PathOf("Inspected/IN082401.txt")));
+            }
+        }
+
+        [Fact]
         public void UnknownCodesWithinTheLimitsPass()
         {
             using (SqlServerStandIn database = new SqlServerStandIn())

@@ -54,7 +54,10 @@ namespace FileInspection.Tests
                 run.WriteFile("Import/RECEIVE/PR072401.txt", Product("TXT", "P001", "Soap"));
                 run.WriteFile("Import/RECEIVE/IN072401.txt", Sale("TXT", "V1", "05-04-2024", "R001", "P001"), Sale("TXT", "V2", "07-04-2024", "R001", "P001"));
                 run.WriteFile("Import/RECEIVE/BL072401.txt", Bill("TXT", "V1", "05/04/2024"), Bill("TXT", "V2", "07/04/2024"));
+                ServerSide.Distributor(database, "000000000000000", "", "", 1, 3, "CP", "3", 1, "dd-MM-yyyy");
+                run.WriteFile("Import/RECEIVE/ACME_CMP001_CP.txt", Sale("TXT", "C1", "05-04-2024", "S001", "P001"));
                 Assert.Equal(0, run.Run());
+                Assert.StartsWith("C1        05-04-2024S001", Assert.Single(SplitFile(run, "CP_0_20240405_*.txt")));
                 Assert.StartsWith("V1        05-04-2024R001      P001      5", Assert.Single(SplitFile(run, "IN_7_20240405_*.txt")));
                 Assert.Empty(SplitFile(run, "IN_7_20240406_*.txt"));
                 Assert.StartsWith("V2        07-04-2024", Assert.Single(SplitFile(run, "IN_7_20240407_*.txt")));
