@@ -1,7 +1,4 @@
 using System.IO;
-using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using Xunit;
 
 namespace FileInspection.Tests
@@ -11,11 +8,7 @@ namespace FileInspection.Tests
     {
         static string DayFile(ProgramRun run, string pattern)
         {
-            string file = Assert.Single(Directory.GetFiles(run.PathOf("Verified"), pattern));
-            string[] lines = File.ReadAllLines(file);
-            using (MD5 md5 = MD5.Create())
-                Assert.EndsWith("_" + string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(string.Concat(lines))).Select(b => b.ToString("x2"))) + Path.GetExtension(file), file);
-            return string.Join("\n", lines);
+            return string.Join("\n", ServerSide.SplitFile(run, pattern));
         }
 
         [Fact]

@@ -1,5 +1,9 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
 
 namespace FileInspection.Tests
 {
@@ -35,6 +39,24 @@ namespace FileInspection.Tests
             // Absolute: Mono maps the code's backslashes in File.Move only on absolute paths.
             run.Setting("VERIFIEDFOLDERPATH", run.PathOf("Verified"));
             run.Setting("WHOLEFILEFOLDERPATH", run.PathOf("WholeFiles"));
+        }
+
+        public static string Md5(string text)
+        {
+            using (MD5 md5 = MD5.Create())
+                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
+        }
+
+        /// <summary>
+        /// The one file of VERIFIEDFOLDERPATH matching the pattern; its name ends with the MD5 of
+        /// its lines joined without breaks, then its extension.
+        /// </summary>
+        public static string[] SplitFile(ProgramRun run, string pattern)
+        {
+            string file = Assert.Single(Directory.GetFiles(run.PathOf("Verified"), pattern));
+            string[] lines = File.ReadAllLines(file);
+            Assert.EndsWith("_" + Md5(string.Concat(lines)) + Path.GetExtension(file), file);
+            return lines;
         }
 
         /// <summary>An active distributor and its DistributorFileTypeSettings row (file type ids of FileTypeMaster).</summary>

@@ -2,11 +2,10 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using Xunit;
 using static FileInspection.Tests.SampleFiles;
+using static FileInspection.Tests.ServerSide;
 
 namespace FileInspection.Tests
 {
@@ -26,21 +25,6 @@ namespace FileInspection.Tests
             run.Setting("TOTALFILES", sequence.Split(',').Length.ToString());
             run.Setting("DATEPERIOD", "2020-" + (DateTime.Today.Year + 1));
             ServerSide.Distributor(database, DistributorId, "D001", "Dist Seven", 1, 3, sequence, "1", sequence.Split(',').Length, "dd-MM-yyyy");
-        }
-
-        static string Md5(string text)
-        {
-            using (MD5 md5 = MD5.Create())
-                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
-        }
-
-        // The one file matching the pattern; its name ends with the MD5 of its lines joined without breaks.
-        static string[] SplitFile(ProgramRun run, string pattern)
-        {
-            string file = Assert.Single(Directory.GetFiles(run.PathOf("Verified"), pattern));
-            string[] lines = File.ReadAllLines(file);
-            Assert.EndsWith("_" + Md5(string.Concat(lines)) + ".txt", file);
-            return lines;
         }
 
         [Fact]
