@@ -126,5 +126,27 @@ namespace FileInspection.Tests
                 Assert.DoesNotContain("Perfect", run.Log);
             }
         }
+
+        [Fact]
+        public void NamingThreeCompanyPurchaseFileIsSplitByDayAndMovedWhole()
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                run.Setting("FILENAMING", "3");
+                run.Setting("DATEPERIOD", "01/01/2020");
+                run.Dist("TOTALFILES", "0");
+                run.Dist("FILETYPE", "CSV");
+                run.Dist("FILEEXTENSION", "csv");
+                run.Dist("DATEFORMAT", "dd-MM-yyyy");
+                run.Dist("VERIFIEDFOLDERPATH", run.PathOf("Verified"));
+                run.WriteFile("Data/ACME_D001_COMPURCHASE1.csv", Sale("CSV", "C1", "05-04-2024", "S001", "P001"), Sale("CSV", "C2", "07-04-2024", "S001", "P001"));
+                Assert.Equal(0, run.Run());
+                Assert.Contains("Perfect COMPANY PURCHASE file", run.Log);
+                Assert.StartsWith("\"C1\",\"05-04-2024\",\"S001\"", Assert.Single(ServerSide.SplitFile(run, "CP_7_20240405_*.csv")));
+                Assert.Empty(ServerSide.SplitFile(run, "CP_7_20240406_*.csv"));
+                Assert.StartsWith("\"C2\",\"07-04-2024\"", Assert.Single(ServerSide.SplitFile(run, "CP_7_20240407_*.csv")));
+                Assert.True(File.Exists(run.PathOf("WholeFiles/ACME_D001_COMPURCHASE1.csv")));
+            }
+        }
     }
 }
