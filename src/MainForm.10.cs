@@ -41,7 +41,7 @@ namespace FileInspection
                 r.Dispose();
                 contents = "";
 
-                if (encoded == "Windows-1252")
+                if (encoded == "windows-1252")
                 {
                     dtInput = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, selection, DISTDATEFORMAT);
                 }
@@ -240,8 +240,8 @@ namespace FileInspection
                 r.Close();
                 r.Dispose();
                 contents = "";
-                // A name other than "Windows-1252" sends the file to the Unicode reader.
-                if (encoded == "Windows-1252")
+                // A name other than "windows-1252" sends the file to the Unicode reader.
+                if (encoded == "windows-1252")
                 {
                     dtInput = txtToDt.ReadCSVToTable(FOLDERPATH, filename, selection, DISTDATEFORMAT);
                 }
@@ -373,13 +373,13 @@ namespace FileInspection
                     }
                     if (dtInput.Rows.Count > 0)
                     {
-                        // The copy again reads the base name plus ".txt", even though this branch
-                        // handles CSV input.
-                        StreamReader sr = File.OpenText(FOLDERPATH + @"\" + filename + ".txt");
+                        // The copy reads the base name plus FILEEXTENSION, the extension the file
+                        // was found under.
+                        StreamReader sr = File.OpenText(FOLDERPATH + @"\" + filename + "." + FILEEXTENSION);
                         data = sr.ReadToEnd();
                         sr.Close();
                         dataMD5 = getMd5Hash(data);
-                        string destinationFile = @FOLDERPATH + @"\" + filename + ".txt";
+                        string destinationFile = @FOLDERPATH + @"\" + filename + "." + FILEEXTENSION;
                         // The copy is named with today's date and overwrites any same-day copy
                         // with the same hash.
                         File.Copy(destinationFile, VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + System.DateTime.Today.Date.ToString("yyyyMMdd") + "_" + dataMD5 + ".txt", true);

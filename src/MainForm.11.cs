@@ -122,13 +122,14 @@ namespace FileInspection
                         else
                         {
                             lastimportsize = SizeObj.ToString();
-                            // FileSize holds "current - previous". Only the part after the first
-                            // dash is kept, so "12KB - 10KB" becomes " - 12KB" after the new size
-                            // is prepended later; at most one previous size survives.
+                            // FileSize holds "current - previous". Only the part before the first
+                            // dash, the last import's size, is kept, so "12KB - 10KB" becomes
+                            // " - 12KB" after the new size is prepended later; at most one previous
+                            // size survives.
                             if (!lastimportsize.Contains("-"))
                                 lastimportsize = " - " + lastimportsize;
                             else
-                                lastimportsize = " - " + lastimportsize.Substring(lastimportsize.IndexOf('-') + 1).Trim();
+                                lastimportsize = " - " + lastimportsize.Substring(0, lastimportsize.IndexOf('-')).Trim();
                         }
                         string queryTxt = "";
 
@@ -309,7 +310,7 @@ namespace FileInspection
 
                             lastHashObj = odbCommand.ExecuteScalar();
 
-                            if ((lastHashObj != null || lastHashObj != DBNull.Value) && (bool.Parse(lastHashObj.ToString()) == true))
+                            if ((lastHashObj != null && lastHashObj != DBNull.Value) && (bool.Parse(lastHashObj.ToString()) == true))
                             {
                                 if (IsApprovalRequired)
                                 {
@@ -355,7 +356,7 @@ namespace FileInspection
 
                             lastHashObj = odbCommand.ExecuteScalar();
 
-                            if ((lastHashObj != null || lastHashObj != DBNull.Value) && (bool.Parse(lastHashObj.ToString()) == true))
+                            if ((lastHashObj != null && lastHashObj != DBNull.Value) && (bool.Parse(lastHashObj.ToString()) == true))
                             {
                                 if (IsApprovalRequired)
                                 {

@@ -46,7 +46,7 @@ namespace FileInspection
                     content = "";
                     // Only a result of Windows-1252 goes to the plain reader; every other detected
                     // encoding takes the Unicode path.
-                    if (_Encoding == "Windows-1252")
+                    if (_Encoding == "windows-1252")
                     {
                         dt = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, selection, DISTDATEFORMAT);
                     }
@@ -167,7 +167,7 @@ namespace FileInspection
                                 // Only a file already carrying a checksum suffix for this day is
                                 // looked for. int.Parse drops leading zeros from DIST_ID, so "007"
                                 // and "7" share one name.
-                                FileInfo[] allExistingFiles = subFolder.GetFiles(selection + "_" + int.Parse(DIST_ID).ToString() + "_" + singleDay.Date.ToString("yyyyMMdd") + "_*.txt");
+                                FileInfo[] allExistingFiles = subFolder.GetFiles(selection + "_" + int.Parse(DIST_ID).ToString() + "_" + singleDay.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION);
                                 FileStream fileStream;
                                 if (allExistingFiles.Length == 0)
                                 {
@@ -274,10 +274,11 @@ namespace FileInspection
                                 {
                                     workText += dr[index].ToString().PadRight(int.Parse(dtCommon.Rows[index]["WIDTH"].ToString()));
                                 }
-                                // This cuts the last character off the padded line, which removes
-                                // one trailing padding space when the last column was padded. The
-                                // transaction text branch does not do this.
-                                workText = workText.Substring(0, workText.Length - 1);
+                                // This cuts one trailing padding space off the line when the last
+                                // column was padded; a last value that fills its width is kept
+                                // whole. The transaction text branch does not do this.
+                                if (workText.EndsWith(" "))
+                                    workText = workText.Substring(0, workText.Length - 1);
                                 streamWriter.WriteLine(workText);
                                 md5Text += workText;
                                 workText = "";
@@ -326,7 +327,7 @@ namespace FileInspection
                     r.Close();
                     r.Dispose();
                     content = "";
-                    if (_Encoding == "Windows-1252")
+                    if (_Encoding == "windows-1252")
                     {
                          dt = txtToDt.ReadCSVToTable(FOLDERPATH, filename, selection , DISTDATEFORMAT);
                     }
@@ -371,23 +372,22 @@ namespace FileInspection
                             DateTime fromDate = DateTime.MinValue, toDate = DateTime.MinValue;
                             if (minDate != "")
                             {
-                                // The min and max strings were formatted with DISTDATEFORMAT but
-                                // are parsed back with strServerdateFormat. These parses succeed
-                                // only when the two formats agree on this text.
-                                fromDate = DateTime.ParseExact(minDate, strServerdateFormat, CultureInfo.InvariantCulture);
+                                // The min and max strings are parsed back with the
+                                // DISTDATEFORMAT they were formatted with.
+                                fromDate = DateTime.ParseExact(minDate, DISTDATEFORMAT, CultureInfo.InvariantCulture);
                             }
                             if (mxDate != "")
                             {
-                                toDate = DateTime.ParseExact(mxDate, strServerdateFormat, CultureInfo.InvariantCulture);
+                                toDate = DateTime.ParseExact(mxDate, DISTDATEFORMAT, CultureInfo.InvariantCulture);
                                 if (POSTDATECHECK.ToUpper().Equals("YES"))
                                 {
-                                    toDate = DateTime.ParseExact(mxDate, strServerdateFormat, CultureInfo.InvariantCulture);
+                                    toDate = DateTime.ParseExact(mxDate, DISTDATEFORMAT, CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
                                     if (toDate >= DateTime.Today.Date)
                                     {
-                                        toDate = DateTime.ParseExact(DateTime.Today.Date.ToString(strServerdateFormat), strServerdateFormat, CultureInfo.InvariantCulture);
+                                        toDate = DateTime.ParseExact(DateTime.Today.Date.ToString(DISTDATEFORMAT), DISTDATEFORMAT, CultureInfo.InvariantCulture);
                                     }
                                 }
                             }

@@ -49,15 +49,17 @@ namespace FileInspection
                 // This is the last day of the month starting at thru, e.g. thru 1 Feb 2024 gives
                 // 29 Feb 2024.
                 tempDate = thru.AddMonths(1).AddDays(-1);
+                // The date is written with '-' whatever the culture's date separator, as a '/'
+                // would make a folder of the name.
                 //check if the file exists
-                if (!File.Exists(VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd/MM/yyyy") + ".txt"))
+                if (!File.Exists(VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd-MM-yyyy") + ".txt"))
                 {
-                    fileStream = File.Create(VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd/MM/yyyy") + ".txt");
+                    fileStream = File.Create(VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd-MM-yyyy") + ".txt");
                 }
                 else
                 {
-                    File.Delete(VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd/MM/yyyy") + ".txt");
-                    fileStream = File.Create(VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd/MM/yyyy") + ".txt");
+                    File.Delete(VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd-MM-yyyy") + ".txt");
+                    fileStream = File.Create(VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd-MM-yyyy") + ".txt");
                 }
 
                 streamWriter = new StreamWriter(fileStream);
@@ -93,14 +95,16 @@ namespace FileInspection
                 md5 = getMd5Hash(textFull);
 
                 //rename the file with checksum
-                string sourcefile = VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd/MM/yyyy") + ".txt";
-                string destfile = VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd/MM/yyyy") + "_" + md5 + ".txt";
+                string sourcefile = VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd-MM-yyyy") + ".txt";
+                string destfile = VERIFIEDFOLDERPATH + "\\" + filename + "_" + tempDate.Date.ToString("dd-MM-yyyy") + "_" + md5 + ".txt";
+                // A run over the same data finds this month's file already under its checksum.
+                File.Delete(destfile);
                 File.Move(sourcefile, destfile);
                 textFull = "";
                 textPartial = "";
 
                 //calculate the md5 from the file again
-                StreamReader sr = File.OpenText(VERIFIEDFOLDERPATH +"\\"+filename + "_" + tempDate.Date.ToString("dd/MM/yyyy") + "_" + md5 + ".txt");
+                StreamReader sr = File.OpenText(VERIFIEDFOLDERPATH +"\\"+filename + "_" + tempDate.Date.ToString("dd-MM-yyyy") + "_" + md5 + ".txt");
 
                 while ((textPartial = sr.ReadLine()) != null)
                 {

@@ -749,16 +749,19 @@ namespace FileInspection
                 }
                 #endregion
                 txtToDt.WriteToLogFile("splitFileDaywiseFromDBaseFirstTime ", "Ended");
-
-                // The connection is closed only on success. After an exception, conn and possibly
-                // conn1 stay open, and the next Open on them will fail.
-                conn.Close();
             }
             catch (Exception im)
             {
                 // The failure is recorded only through the exception message. The log does not
                 // show which distributor or day failed.
                 txtToDt.WriteToAppLogFile("importFiles ", im.Message);
+            }
+            finally
+            {
+                // Both connections are closed after success and failure alike; closing them also
+                // closes the reader on conn.
+                conn.Close();
+                conn1.Close();
             }
         }
 

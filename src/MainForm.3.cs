@@ -525,9 +525,10 @@ namespace FileInspection
 
                                         // Having enough files is not sufficient on its own. The
                                         // count is taken again below using the distributor's own
-                                        // sequence list, in the naming 1 form for FILENAMING 1 and
-                                        // in the naming 2 form otherwise, and files are only
-                                        // imported if that count also reaches TOTALFILES.
+                                        // sequence list, in the form of the distributor's naming
+                                        // (naming 3 names may go on after the sequence word), and
+                                        // files are only imported if that count also reaches
+                                        // TOTALFILES.
                                         // Convert.ToInt32 throws if TOTALFILES is not numeric.
                                         if (noOfFiles >= Convert.ToInt32(TOTALFILES))// Get from Settings
                                         {
@@ -536,6 +537,8 @@ namespace FileInspection
                                             {
                                                 if (FILENAMING == "1")
                                                     noOfFiles = noOfFiles + di.GetFiles(strArrFileSequenceDist[i] + validName + YEAREXTENSION + "??." + FILEEXTENSION).Length;
+                                                else if (FILENAMING == "3")
+                                                    noOfFiles = noOfFiles + di.GetFiles(COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[i] + "*." + FILEEXTENSION).Length;
                                                 else
                                                     noOfFiles = noOfFiles + di.GetFiles(COMPANYALIAS + "_" + DIST_ERPCODE + "_" + strArrFileSequenceDist[i] + "." + FILEEXTENSION).Length;
                                             }

@@ -19,9 +19,9 @@ namespace FileInspection
         /// </summary>
         private void importFiles()
         {
-            // Position in strArrFileSequence. It moves forward once per file matched by the outer
-            // pattern, so the outer loop decides how many sequence entries are visited. The catch
-            // block also reads it to name the file type that failed.
+            // Position in strArrFileSequence. The outer loop visits every sequence entry once,
+            // whatever number of files the folder holds. The catch block also reads it to name the
+            // file type that failed.
             int index = 0;
             // Count of files that passed every check. It is compared as a string with TOTALFILES
             // to decide whether the batch is archived, so each file type must add to it at most
@@ -36,10 +36,9 @@ namespace FileInspection
                 // YEAREXTENSION, two more characters and FILEEXTENSION.
                 if (this.FILENAMING == "1")
                 {
-                    // This loop only sets how many times the sequence is walked. The file it
-                    // yields is not used in the body; the type-specific lookup below picks the
-                    // file.
-                    foreach (System.IO.FileInfo file2 in di.GetFileSystemInfos("??" + this.validName + YEAREXTENSION + "??." + FILEEXTENSION))
+                    // This loop walks the sequence once; the type-specific lookup below picks
+                    // the file.
+                    while (index < this.strArrFileSequence.Length)
                     {
                         System.IO.FileSystemInfo[] list;
                         // Finds the files for the current sequence code. Because codes are taken
@@ -880,8 +879,8 @@ namespace FileInspection
                             }
                         }
 
-                        // The sequence index moves forward after every outer match, whether or not
-                        // a file for the current code was found.
+                        // The sequence index moves forward whether or not a file for the current
+                        // code was found.
                         index++;
                     }
                     // The batch is archived only when the count of passed files equals TOTALFILES.
@@ -902,9 +901,9 @@ namespace FileInspection
                 else if (this.FILENAMING == "2")
                 {
                     // Scheme 2 names are COMPANYALIAS_DIST_ERPCODE_ followed by a type word such
-                    // as SALE, then FILEEXTENSION. As in scheme 1, this loop only sets how many
-                    // sequence entries are visited.
-                    foreach (System.IO.FileInfo file2 in di.GetFileSystemInfos(this.COMPANYALIAS + "_" + this.DIST_ERPCODE + "_*." + FILEEXTENSION))
+                    // as SALE, then FILEEXTENSION. As in scheme 1, this loop walks the sequence
+                    // once.
+                    while (index < this.strArrFileSequence.Length)
                     {
                         System.IO.FileSystemInfo[] list;
                         // The type word from strArrFileSequence is part of the search pattern, so
@@ -1644,8 +1643,7 @@ namespace FileInspection
                             }
                         }
 
-                        // The index advances once per outer match, keeping the walk through the
-                        // sequence in step with the number of files found.
+                        // The index advances once per sequence entry.
                         index++;
                     }
                     // Archiving follows the same all-or-nothing rule as scheme 1: the passed count
@@ -1693,7 +1691,7 @@ namespace FileInspection
                 // Any exception stops the rest of the import. It is logged with the sequence code
                 // at the current index and the distributor's ERP code. Files already handled stay
                 // as they are.
-                txtToDt.WriteToAppLogFile("importFiles " + this.strArrFileSequence[index] + " : " + DIST_ERPCODE + " ", ex.Message);
+                txtToDt.WriteToAppLogFile("importFiles " + (index < this.strArrFileSequence.Length ? this.strArrFileSequence[index] : "") + " : " + DIST_ERPCODE + " ", ex.Message);
             }
             finally
             {

@@ -394,6 +394,7 @@ namespace FileInspection
                                 {
                                     txtToDt.WriteToLogFile("validate" + strFileType + "File ", filename + " file format not valid, check width at row: " + lineNo.ToString() + " with line <br/> " + line);
                                     MailErrorBody = MailErrorBody + distName + ": " + filename + " file format not valid, check width at row: " + lineNo.ToString() + " with line <br/> " + line.ToString() + " <br/>";
+                                    sReader.Close();
                                     return false;
                                 }
 
@@ -430,7 +431,7 @@ namespace FileInspection
                     // The reader auto-detects the encoding from a byte order mark and otherwise
                     // keeps the default. Only a result of Windows-1252 uses the non-Unicode
                     // parser.
-                    if (input == "Windows-1252")
+                    if (input == "windows-1252")
                     {
                         resultDT = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                     }
@@ -562,6 +563,7 @@ namespace FileInspection
             catch (Exception e)
             {
                 txtToDt.WriteToLogFile("validateADPRFile Error ", e.Message);
+                flag = false;
             }
             
             return flag;

@@ -64,7 +64,7 @@ namespace FileInspection
                 htmlCode = "";
                 // Windows-1252 files go to the plain reader, any other detected encoding to the
                 // Unicode reader.
-                if (encodingUsed == "Windows-1252")
+                if (encodingUsed == "windows-1252")
                 {
                     dtMain = txtToDt.ReadCSVToTable(FOLDERPATH, filename, strFileType, DISTDATEFORMAT);
                 }
@@ -192,6 +192,7 @@ namespace FileInspection
             catch (Exception e)
             {               
                 txtToDt.WriteToLogFile("validateADPRFileCSV Error ", e.Message);
+                IsValid = false;
             }
             finally
             {

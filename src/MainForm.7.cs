@@ -105,7 +105,7 @@ namespace FileInspection
                         string strLine = "";
                         // This constructor also detects a byte order mark, so CurrentEncoding
                         // after ReadToEnd is the detected encoding, not always Encoding.Default.
-                        // Only an exact "Windows-1252" WebName uses returnTable; anything else
+                        // Only an exact "windows-1252" WebName uses returnTable; anything else
                         // goes to returnTableUnicode.
                         using (r = new StreamReader(folderpath + "/" + filename, Encoding.Default))
                         {
@@ -116,7 +116,7 @@ namespace FileInspection
                         r.Close();
                         r.Dispose();
                         strLine = "";
-                        if (fileEncodingType == "Windows-1252")
+                        if (fileEncodingType == "windows-1252")
                         {
                             dtSALES = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                         }
@@ -185,7 +185,7 @@ namespace FileInspection
                                 if (dtSALES.Rows[i][j].ToString().Trim() == "" && dtCommon.Rows[j]["REQUIRED"].ToString() == "YES")
                                 {
                                     txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Required data blank in " + filename + " is at column=" + dtSALES.Columns[j].ColumnName + " : row= " + Convert.ToString(i + 1));
-                                    MailErrorBody = MailErrorBody + distName+": Required data blank in " + filename + " is at column=" + dtSALES.Columns[j].ColumnName + " : row= " + Convert.ToString(i + 2) + " <br/> ";
+                                    MailErrorBody = MailErrorBody + distName+": Required data blank in " + filename + " is at column=" + dtSALES.Columns[j].ColumnName + " : row= " + Convert.ToString(i + 1) + " <br/> ";
                                     blnRetVal = false;
                                     break;
                                 }
@@ -323,10 +323,10 @@ namespace FileInspection
                                             break;
                                         }
                                         // The range check runs only after a successful parse, so
-                                        // testdate is set here. Both bounds are excluded, e.g.
-                                        // years 2020 and 2024 accept 2 January 2020 through 30
+                                        // testdate is set here. Both bounds are included, e.g.
+                                        // years 2020 and 2024 accept 1 January 2020 through 31
                                         // December 2024.
-                                        if (testdate.Date <= dt1x.Date || testdate.Date >= dt2x.Date)
+                                        if (testdate.Date < dt1x.Date || testdate.Date > dt2x.Date)
                                         {
                                             txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Date, not in valid Date Range in " + filename + "  at column=" + dtSALES.Columns[j].ColumnName + " : row= " + Convert.ToString(i + 1));
                                             MailErrorBody = MailErrorBody + distName+": Invalid Date, not in valid Date Range in " + filename + "  at column=" + dtSALES.Columns[j].ColumnName + " : row= " + Convert.ToString(i + 1) + " <br/> ";
@@ -402,9 +402,9 @@ namespace FileInspection
             }
             catch (Exception ex)
             {
-                // The exception is only logged. The method returns whatever blnRetVal held when
-                // the exception was thrown.
+                // The exception is logged and the file is reported as not valid.
                 txtToDt.WriteToLogFile("validateINDNOTFile Error ", ex.Message);
+                blnRetVal = false;
             }
             finally
             {

@@ -83,7 +83,7 @@ namespace FileInspection
                     s = "";
                     // The encoding name decides which loader builds dtAll. Any other name goes to
                     // the Unicode reader.
-                    if (filerow == "Windows-1252")
+                    if (filerow == "windows-1252")
                     {
                         dtAll = txtToDt.ReadCSVToTable(FOLDERPATH, filename, strFileType, DISTDATEFORMAT);
                     }
@@ -363,6 +363,7 @@ namespace FileInspection
             catch (Exception ex)
             {
                 txtToDt.WriteToLogFile("validateINDNOTFileCSV Error ", ex.Message);
+                b = false;
             }
             finally
             {
@@ -456,7 +457,7 @@ namespace FileInspection
                     r.Close();
                     r.Dispose();
                     s = "";
-                    if (FILEROW == "Windows-1252")
+                    if (FILEROW == "windows-1252")
                     {
                         dtAll = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                     }
@@ -510,7 +511,7 @@ namespace FileInspection
                             if (dtAll.Rows[iFileRow][iCommonCol].ToString().Trim() == "" && dtCommon.Rows[iCommonCol]["REQUIRED"].ToString() == "YES")
                             {
                                 txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Required data blank in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
-                                MailErrorBody = MailErrorBody + distName + ": Required data blank in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 2) + " <br/> ";
+                                MailErrorBody = MailErrorBody + distName + ": Required data blank in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
                                 b = false;
                                 break;
                             }

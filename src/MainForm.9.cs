@@ -73,7 +73,7 @@ namespace FileInspection
                 r.Close();
                 r.Dispose();
                 a = "";
-                if (encod == "Windows-1252")
+                if (encod == "windows-1252")
                 {
                     dtint = txtToDt.ReadCSVToTable(FOLDERPATH, filename, strFileType, DISTDATEFORMAT);
                 }
@@ -177,6 +177,7 @@ namespace FileInspection
 
                                 txtToDt.WriteToLogFile("validate" + strFileType + "File ", filename + " file format not valid, check width at <br/> " + line);
                                 MailErrorBody = MailErrorBody + distName + ": " + filename + " file format not valid, check width at  <br/> " + line.ToString() + " <br/>";
+                                filechk.Close();
                                 return false;
                             }
                         }
@@ -199,7 +200,7 @@ namespace FileInspection
                 r.Close();
                 r.Dispose();
                 a = "";
-                if (encod == "Windows-1252")
+                if (encod == "windows-1252")
                 {
                     dtint = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                 }
@@ -317,6 +318,7 @@ namespace FileInspection
 
                                 txtToDt.WriteToLogFile("validate" + strFileType + "File ", filename + " file format not valid, check width at <br/> " + line);
                                 MailErrorBody = MailErrorBody + distName + ": " + filename + " file format not valid, check width at  <br/> " + line.ToString() + " <br/>";
+                                filechk.Close();
                                 return false;
                             }
                         }
@@ -340,7 +342,7 @@ namespace FileInspection
                 r.Close();
                 r.Dispose();
                 a = "";
-                if (encod == "Windows-1252")
+                if (encod == "windows-1252")
                 {
                     dtint = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                 }
@@ -414,7 +416,7 @@ namespace FileInspection
         /// <summary>
         /// Checks a delimited OS or CL file and makes the reader setup for the file type first.
         /// There is no width check, because CSV fields have no fixed width. A passing table is
-        /// stored in dtOUTSTANDING.
+        /// stored in dtCLOSINGS for CL and in dtOUTSTANDING otherwise.
         /// </summary>
         public bool validateOSFileCSV(string folderpath, string customer, string filename, DataTable dtCommon, string strFileType)
         {
@@ -445,7 +447,7 @@ namespace FileInspection
             r.Close();
             r.Dispose();
             a = "";
-            if (encod == "Windows-1252")
+            if (encod == "windows-1252")
             {
                 dtint = txtToDt.ReadCSVToTable(FOLDERPATH, filename, strFileType, DISTDATEFORMAT);
             }
@@ -489,7 +491,10 @@ namespace FileInspection
             }
             if (blnvalidateHeader)
             {
-                dtOUTSTANDING = dtint;
+                if (strFileType == "CL")
+                    dtCLOSINGS = dtint;
+                else
+                    dtOUTSTANDING = dtint;
             }
             return blnvalidateHeader;
         }
@@ -751,6 +756,8 @@ namespace FileInspection
                             string newfoldername = VERIFIEDFOLDERPATH + "\\" + filename + "_" + day.Date.ToString("dd-MMM-yyyy") + ".txt";
                             // The daily file is written first under its plain name and is renamed
                             // only after it is closed, once its hash is known.
+                            // The same day's content from an earlier run already has the hashed name.
+                            System.IO.File.Delete(VERIFIEDFOLDERPATH + "\\" + filename + "_" + day.Date.ToString("dd-MMM-yyyy") + "_" + md5 + ".txt");
                             System.IO.File.Move(newfoldername, VERIFIEDFOLDERPATH + "\\" + filename + "_" + day.Date.ToString("dd-MMM-yyyy") + "_" + md5 + ".txt");
                             FileContent = "";
                         }

@@ -991,8 +991,9 @@ namespace FileInspection
                 // Create an EncryptedXml object using the XmlDocument object.
                 EncryptedXml eXml = new EncryptedXml(xmldoc);
 
-                // Create an EncryptedData using the value of the XML document
-                Byte[] encryptedData = eXml.EncryptData(xmldoc.SelectSingleNode("/DistSettings") as XmlElement, tdes, true);
+                // Create an EncryptedData using the whole DistSettings element, which the
+                // EncryptedData below replaces and decryption puts back.
+                Byte[] encryptedData = eXml.EncryptData(xmldoc.SelectSingleNode("/DistSettings") as XmlElement, tdes, false);
 
                 // Create an EncryptedData object.
                 EncryptedData encData = new EncryptedData();
