@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Xunit;
 using static FileInspection.Tests.SampleFiles;
 
@@ -124,6 +125,32 @@ namespace FileInspection.Tests
                 Assert.Contains(outstandingError, run.Log);
                 Assert.Contains(closingError, run.Log);
                 Assert.DoesNotContain("Perfect", run.Log);
+            }
+        }
+
+        [Theory]
+        [InlineData("TXT", "PRODUCT", "PR")]
+        [InlineData("CSV", "PRODUCT", "PR")]
+        [InlineData("TXT", "SALES", "IN")]
+        [InlineData("CSV", "SALES", "IN")]
+        public void FileWhoseCheckFailsIsNotValid(string fileType, string layout, string code)
+        {
+            using (ProgramRun run = new ProgramRun())
+            {
+                Use(run, "1", fileType, new Dictionary<string, string[]>
+                {
+                    { "PR", new[] { Product(fileType, "P001", "Soap") } },
+                    { "IN", new[] { Sale(fileType, "V1", "05/04/2024", "R001", "P001") } }
+                }, "PR,IN");
+                // A WIDTH that is no number makes the check throw.
+                XDocument settings = XDocument.Load(run.PathOf("Settings.xml"));
+                settings.Root.Elements(layout).Last().Element("WIDTH").Value = "x";
+                settings.Save(run.PathOf("Settings.xml"));
+                Assert.Equal(0, run.Run());
+                Assert.Contains("Input string was not in a correct format.", run.Log);
+                Assert.DoesNotContain("Perfect " + code + " file", run.Log);
+                Assert.Equal("", run.AppErrorLog);
+                Assert.Equal(0, FilesIn(run, "WholeFiles"));
             }
         }
 

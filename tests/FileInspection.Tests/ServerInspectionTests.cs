@@ -87,6 +87,8 @@ namespace FileInspection.Tests
                     run.WriteFile("Import/RECEIVE/IN" + id + "2401.txt", Sale("TXT", "V1", "05/04/2024", "R" + id, "P001"));
                     run.WriteFile("Import/RECEIVE/AD" + id + "2401.txt", Retailer("TXT", "R" + id, "Shop"));
                 }
+                // A file more than the sequence names: the sequence is still walked once.
+                run.WriteFile("Import/RECEIVE/RT072401.txt", Return("TXT", "T1", "05/04/2024", "R07", "P001"));
                 Assert.Equal(0, run.Run());
                 Assert.Equal(2, run.Log.Split(new[] { "Perfect IN file" }, System.StringSplitOptions.None).Length - 1);
                 Assert.True(File.Exists(run.PathOf("Inspected/IN082401.txt")));
