@@ -148,7 +148,7 @@ namespace FileInspection
                             strSQLSale = @"SELECT distinct replace(Vouchernumber,'''','``') as Vouchernumber,(select dbo.fnformatdate(VoucherDate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as voucherdate,replace(customercode,'''','``') as vendorcode,replace(itemcode,'''','``') as productcode,cast(cast(" + strQuantity + @" as numeric(18,0)) as varchar) as salequantity,
                         cast(freequantity as varchar) as freequantity,replace(chalannumber,'''','``') as chalannumber,(select dbo.fnformatdate(chalandate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as chalandate,cast(txtBPC as varchar) as packing,cast(PriceToStockiest as float) as prst 
                         FROM sales ,pitem,itemlink,Pdistributor 
-                        where voucherdate>='" + dt.ToString("dd/MMM/yyyy") + "' and  voucherdate<='" + lt.ToString("dd/MMM/yyyy") + @"' and sales.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and SALES.ItemId=itemlink.TargetId and sales.DistributorId=itemlink.distributorid 
+                        where voucherdate>='" + dt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + "' and  voucherdate<='" + lt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + @"' and sales.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and SALES.ItemId=itemlink.TargetId and sales.DistributorId=itemlink.distributorid 
                               and sales.ItemId= pitem.ItemId and sales.ItemCode=itemlink.Code and PDistributor.DistributorId=sales.DistributorId and itemlink.DistributorId=PDistributor.DistributorId  and itemlink.Status = '1'
                               order by voucherdate, vouchernumber, vendorcode, productcode, SaleQuantity
                         ";
@@ -160,7 +160,7 @@ namespace FileInspection
                             strSQLSale = @"SELECT distinct replace(Vouchernumber,'''','``') as Vouchernumber,(select dbo.fnformatdate(VoucherDate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as voucherdate,replace(customercode,'''','``') as vendorcode,replace(itemcode,'''','``') as productcode,cast(cast(" + strQuantity + @" as numeric(18,4)) as varchar) as salequantity,
                         cast(freequantity as varchar) as freequantity,replace(chalannumber,'''','``') as chalannumber,(select dbo.fnformatdate(chalandate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as chalandate,cast(txtBPC as varchar) as packing,cast(PriceToStockiest as numeric(18,2)) as prst 
                         FROM sales ,pitem,itemlink,Pdistributor 
-                        where voucherdate>='" + dt.ToString("dd/MMM/yyyy") + "' and  voucherdate<='" + lt.ToString("dd/MMM/yyyy") + @"' and sales.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and SALES.ItemId=itemlink.TargetId and sales.DistributorId=itemlink.distributorid 
+                        where voucherdate>='" + dt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + "' and  voucherdate<='" + lt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + @"' and sales.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and SALES.ItemId=itemlink.TargetId and sales.DistributorId=itemlink.distributorid 
                               and sales.ItemId= pitem.ItemId and sales.ItemCode=itemlink.Code and PDistributor.DistributorId=sales.DistributorId and itemlink.DistributorId=PDistributor.DistributorId  and itemlink.Status = '1'
                               ";
                             // Builds the competition query by renaming tables in a lower-cased
@@ -340,7 +340,7 @@ namespace FileInspection
                             strSQLSale = @"SELECT distinct replace(Vouchernumber,'''','``') as Vouchernumber,(select dbo.fnformatdate(VoucherDate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as voucherdate,replace(SupplierCode,'''','``') as vendorcode,replace(itemcode,'''','``') as productcode,cast(cast(" + strQuantity + @" as numeric(18,0)) as varchar) as salequantity,
                                             cast(freequantity as varchar) as freequantity,replace(billnumber,'''','``') as chalannumber,(select dbo.fnformatdate(billDate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as chalandate,cast(txtBPC as varchar) as packing,cast(PriceToStockiest as float) as prst 
                                             FROM PURCHASES ,pitem,itemlink,Pdistributor 
-                                            where voucherdate>='" + dt.ToString("dd/MMM/yyyy") + "' and  voucherdate<='" + lt.ToString("dd/MMM/yyyy") + @"' and PURCHASES.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and PURCHASES.ItemId=itemlink.TargetId and PURCHASES.DistributorId=itemlink.distributorid 
+                                            where voucherdate>='" + dt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + "' and  voucherdate<='" + lt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + @"' and PURCHASES.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and PURCHASES.ItemId=itemlink.TargetId and PURCHASES.DistributorId=itemlink.distributorid 
                                                   and PURCHASES.ItemId= pitem.ItemId and PURCHASES.ItemCode=itemlink.Code and PDistributor.DistributorId=PURCHASES.DistributorId and itemlink.DistributorId=PDistributor.DistributorId  and itemlink.Status = '1'
                                                   order by voucherdate, vouchernumber, vendorcode, productcode,SaleQuantity
                                            ";
@@ -352,7 +352,7 @@ namespace FileInspection
                             strSQLSale = @"SELECT distinct replace(Vouchernumber,'''','``') as Vouchernumber,(select dbo.fnformatdate(VoucherDate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as voucherdate,replace(SupplierCode,'''','``') as vendorcode,replace(itemcode,'''','``') as productcode,cast(cast(" + strQuantity + @" as numeric(18,4)) as varchar) as salequantity,
                                             cast(freequantity as varchar) as freequantity,replace(billnumber,'''','``') as chalannumber,(select dbo.fnformatdate(billDate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as chalandate,cast(txtBPC as varchar) as packing,cast(PriceToStockiest as numeric(18,2)) as prst 
                                             FROM PURCHASES ,pitem,itemlink,Pdistributor 
-                                            where voucherdate>='" + dt.ToString("dd/MMM/yyyy") + "' and  voucherdate<='" + lt.ToString("dd/MMM/yyyy") + @"' and PURCHASES.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and PURCHASES.ItemId=itemlink.TargetId and PURCHASES.DistributorId=itemlink.distributorid 
+                                            where voucherdate>='" + dt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + "' and  voucherdate<='" + lt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + @"' and PURCHASES.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and PURCHASES.ItemId=itemlink.TargetId and PURCHASES.DistributorId=itemlink.distributorid 
                                                   and PURCHASES.ItemId= pitem.ItemId and PURCHASES.ItemCode=itemlink.Code and PDistributor.DistributorId=PURCHASES.DistributorId and itemlink.DistributorId=PDistributor.DistributorId  and itemlink.Status = '1'
                                                   ";
                             // The lower-cased copy replaces every "purchases" substring, including
@@ -491,7 +491,7 @@ namespace FileInspection
                             strSQLSale = @"SELECT distinct replace(Vouchernumber,'''','``') as Vouchernumber,(select dbo.fnformatdate(VoucherDate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as voucherdate,replace(customercode,'''','``') as vendorcode,replace(itemcode,'''','``') as productcode,cast(cast(" + strQuantity + @" as numeric(18,0)) as varchar) as salequantity,
                                             cast(freequantity as varchar) as freequantity,replace(chalannumber,'''','``') as chalannumber,(select dbo.fnformatdate(chalandate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as  chalandate,cast(txtBPC as varchar) as packing,cast(PriceToStockiest as float) as prst 
                                             FROM OTHERTRANSACTION ,pitem,itemlink,Pdistributor 
-                                            where voucherdate>='" + dt.ToString("dd/MMM/yyyy") + "' and  voucherdate<='" + lt.ToString("dd/MMM/yyyy") + @"' and OTHERTRANSACTION.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and OTHERTRANSACTION.ItemId=itemlink.TargetId and OTHERTRANSACTION.DistributorId=itemlink.distributorid 
+                                            where voucherdate>='" + dt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + "' and  voucherdate<='" + lt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + @"' and OTHERTRANSACTION.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and OTHERTRANSACTION.ItemId=itemlink.TargetId and OTHERTRANSACTION.DistributorId=itemlink.distributorid 
                                                   and OTHERTRANSACTION.ItemId= pitem.ItemId and OTHERTRANSACTION.ItemCode=itemlink.Code and  PDistributor.DistributorId=OTHERTRANSACTION.DistributorId and itemlink.DistributorId=PDistributor.DistributorId  and itemlink.Status = '1'
                                                   order by voucherdate, vouchernumber, vendorcode, productcode,SaleQuantity
                                            ";
@@ -503,7 +503,7 @@ namespace FileInspection
                             strSQLSale = @"SELECT distinct replace(Vouchernumber,'''','``') as Vouchernumber,(select dbo.fnformatdate(VoucherDate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as voucherdate,replace(customercode,'''','``') as vendorcode,replace(itemcode,'''','``') as productcode,cast(cast(" + strQuantity + @" as numeric(18,4)) as varchar) as salequantity,
                                             cast(freequantity as varchar) as freequantity,replace(chalannumber,'''','``') as chalannumber,(select dbo.fnformatdate(chalandate,'" + DISTDATEFORMAT.Replace("'", "''") + @"')) as  chalandate,cast(txtBPC as varchar) as packing,cast(PriceToStockiest as numeric(18,2)) as prst 
                                             FROM OTHERTRANSACTION ,pitem,itemlink,Pdistributor 
-                                            where voucherdate>='" + dt.ToString("dd/MMM/yyyy") + "' and  voucherdate<='" + lt.ToString("dd/MMM/yyyy") + @"' and OTHERTRANSACTION.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and OTHERTRANSACTION.ItemId=itemlink.TargetId and OTHERTRANSACTION.DistributorId=itemlink.distributorid 
+                                            where voucherdate>='" + dt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + "' and  voucherdate<='" + lt.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + @"' and OTHERTRANSACTION.Distributorid='" + DIST_ID.Replace("'", "''") + @"' and pitem.ItemId=itemlink.TargetId and OTHERTRANSACTION.ItemId=itemlink.TargetId and OTHERTRANSACTION.DistributorId=itemlink.distributorid 
                                                   and OTHERTRANSACTION.ItemId= pitem.ItemId and OTHERTRANSACTION.ItemCode=itemlink.Code and PDistributor.DistributorId=OTHERTRANSACTION.DistributorId and itemlink.DistributorId=PDistributor.DistributorId  and itemlink.Status = '1'
                                                   ";
                             strSQLCompetitionSale = strSQLSale.ToLower().Replace("othertransaction", "CompetitionOTHERTRANSACTION").Replace("pitem", "PItemCompetition"); ;
@@ -613,7 +613,7 @@ namespace FileInspection
                     #endregion
 
                     #region retailer
-                    if (dr["FileSequence"].ToString().Contains("AD") || dr["FileSequence"].ToString().Contains("RETAILER"))
+                    if (Array.IndexOf(dr["FileSequence"].ToString().Split(','), "AD") >= 0 || dr["FileSequence"].ToString().Contains("RETAILER"))
                     {
                         txtToDt.WriteToLogFile("Files Creation Started " + dr["ERPCODE"].ToString(), "AD");
                         if (dr["NamingConvension"].ToString() == "1")
@@ -762,6 +762,9 @@ namespace FileInspection
                 // closes the reader on conn.
                 conn.Close();
                 conn1.Close();
+                // A day file left open by a failure is closed as well.
+                if (streamWriter != null)
+                    streamWriter.Close();
             }
         }
 

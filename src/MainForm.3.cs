@@ -427,6 +427,7 @@ namespace FileInspection
                                         DISTDATEFORMAT = DtRdrFile["DateFormat"].ToString();
 
                                     }
+                                    DtRdrFile.Close();
 
                                     // Distributors with no file type, or with a file type of
                                     // UNKNOWN, are logged and skipped without being inspected.
@@ -617,6 +618,9 @@ namespace FileInspection
                                     else
                                         txtToDt.WriteToLogFile("MainForm_Load SERVER side ", "FILETYPE not specified for " + DIST_ERPCODE + ", Can Not Inspect File" + System.Environment.NewLine);
                                 }
+                                DtRdr.Close();
+                                conn.Close();
+                                conn1.Close();
 
                                 // The mail is sent only once, after every distributor has been
                                 // checked, and only when it is switched on and errors were

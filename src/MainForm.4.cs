@@ -605,10 +605,7 @@ namespace FileInspection
 
                                         case "OS":
                                             // Outstanding validation takes ITEM as its schema
-                                            // argument and has no prerequisite flag. Despite that,
-                                            // the scheme 1 name filter above lets an OS file
-                                            // through only if its name also contains one of the
-                                            // five checked forms.
+                                            // argument and has no prerequisite flag.
                                             this.flagOS = this.validateOSFile(this.FOLDERPATH, this.ITEM, file.Name,
                                                 this.dtXMLOutstanding, "OS");
                                             if (this.flagOS)

@@ -840,17 +840,19 @@ namespace FileInspection
                 SecondaryConnection = ConfigurationSettings.AppSettings["ConnectionString"].ToString();
                 if (SecondaryConnection != "")
                 {
-                    con = new OdbcConnection(SecondaryConnection);
-                    con.Open();
-                    OdbcCommand cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'IFIToolEXEPath'", con);
-                    object res = cmd.ExecuteScalar();
-                    // exepath is read here but never used to pick the log path.
-                    if (res != null && res != DBNull.Value)
+                    using (con = new OdbcConnection(SecondaryConnection))
                     {
-                        exepath = res.ToString();
+                        con.Open();
+                        OdbcCommand cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'IFIToolEXEPath'", con);
+                        object res = cmd.ExecuteScalar();
+                        // exepath is read here but never used to pick the log path.
+                        if (res != null && res != DBNull.Value)
+                        {
+                            exepath = res.ToString();
 
+                        }
+                        con.Close();
                     }
-                    con.Close();
                 }
                 string traceMail = "";
                 // Both branches write to the same path. When workingDirectory is empty, the path
@@ -1066,7 +1068,7 @@ namespace FileInspection
 
         /// <summary>
         /// Reads a delimited file with no header through the schema.ini written by the *CSV
-        /// methods. It returns null on any failure, and the error is neither logged nor rethrown.
+        /// methods. It returns null on any failure, after logging the error.
         /// </summary>
         public DataTable ReadCSVToTable(string path, string fileName, string Selection, string DISTDATEFORMAT)
         {
@@ -1160,7 +1162,7 @@ namespace FileInspection
 
 
             }
-            catch (Exception) { }
+            catch (Exception e) { WriteToLogFile("ReadCSVToTable Error ", e.Message); }
 
             return resultDt;
         }
@@ -1258,7 +1260,7 @@ namespace FileInspection
 
 
             }
-            catch (Exception) { }
+            catch (Exception e) { WriteToLogFile("ReadCSVToTableUNICODE Error ", e.Message); }
 
             return resultDt;
         }

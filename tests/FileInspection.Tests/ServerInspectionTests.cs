@@ -49,15 +49,19 @@ namespace FileInspection.Tests
                 run.Setting("CHECKFILESEQUENCE", sequence);
                 run.Setting("TOTALFILES", "2");
                 run.Setting("SPLITFILEPERIOD", "");
+                // The delimited checks, the company file's too, read the first DATEPERIOD part as
+                // the earliest date.
+                if (fileType == "CSV")
+                    run.Setting("DATEPERIOD", "01/01/2020");
                 ServerSide.Distributor(database, "000000000000007", "D001", "Dist Seven", type, extension, sequence, naming, 2);
                 ServerSide.Distributor(database, "000000000000008", "D002", "Dist Eight", type, extension, sequence, naming, 2);
                 ServerSide.Distributor(database, "000000000000009", "D003", "Dist Nine", 5, extension, sequence, naming, 2);
-                ServerSide.Distributor(database, "000000000000000", "", "", 1, 3, "CP", "3", 1);
+                ServerSide.Distributor(database, "000000000000000", "", "", type, extension, "CP", "3", 1);
                 string product = naming == "1" ? "PR072401." : "ACME_D001_PRODUCT.", sale = naming == "1" ? "IN072401." : "ACME_D001_SALE.";
                 run.WriteFile("Import/RECEIVE/" + product + fileType.ToLower(), Product(fileType, "P001", "Soap"));
                 run.WriteFile("Import/RECEIVE/" + sale + fileType.ToLower(), Sale(fileType, "V1", "05/04/2024", "R001", "P001"));
                 run.WriteFile("Import/RECEIVE/" + (naming == "1" ? "PR082401." : "ACME_D002_PRODUCT.") + fileType.ToLower(), Product(fileType, "P001", "Soap"));
-                run.WriteFile("Import/RECEIVE/ACME_CMP001_CP.txt", Sale("TXT", "C1", "05/04/2024", "S001", "P001"));
+                run.WriteFile("Import/RECEIVE/ACME_CMP001_CP." + fileType.ToLower(), Sale(fileType, "C1", "05/04/2024", "S001", "P001"));
 
                 Assert.Equal(0, run.Run());
                 Assert.Contains("Dist Seven : D001 Inspection Started", run.Log);
@@ -66,7 +70,7 @@ namespace FileInspection.Tests
                 Assert.Contains(naming == "1" ? "IN08*." + fileType.ToLower() + " file not present" : "ACME_D002_SALE.csv file not present", run.Log);
                 Assert.Contains("FILETYPE not specified for D003, Can Not Inspect File", run.Log);
                 Assert.Contains("Perfect COMPANY PURCHASE file", run.Log);
-                Assert.True(File.Exists(run.PathOf("WholeFiles/ACME_CMP001_CP.txt")));
+                Assert.True(File.Exists(run.PathOf("WholeFiles/ACME_CMP001_CP." + fileType.ToLower())));
                 Assert.Equal(2, database.Rows("select * from FileWiseHashCode where DistributorId = '000000000000007'").Count);
             }
         }
