@@ -660,7 +660,6 @@ namespace FileInspection
                             FILETYPE = dtDistXML.Rows[0]["FILETYPE"].ToString();
                             FILEEXTENSION = dtDistXML.Rows[0]["FILEEXTENSION"].ToString();
                             DISTDATEFORMAT = dtDistXML.Rows[0]["DATEFORMAT"].ToString();
-                            strServerdateFormat = DISTDATEFORMAT;
                             FILENAMING = dtXML.Rows[0]["FILENAMING"].ToString();
                             CHECKFILESEQUENCE = dtXML.Rows[0]["CHECKFILESEQUENCE"].ToString();
 
