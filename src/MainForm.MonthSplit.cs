@@ -131,7 +131,7 @@ namespace FileInspection
 
         private void OnApplicationExit(Object sender, EventArgs e)
         {
-            System.EventHandler handler = d;
+            System.EventHandler handler = ApplicationExit;
             if (handler != null)
                 handler(sender, e);
         }

@@ -20,11 +20,6 @@ namespace FileInspection
 		/// instance.
 		/// </summary>
 		private static FileStream writer;
-		/// <summary>
-		/// Holds the handlers of the static ApplicationExit event; it is null while nobody is
-		/// subscribed.
-		/// </summary>
-		private static System.EventHandler d;
 
 
 		/// <summary>
@@ -197,28 +192,9 @@ namespace FileInspection
 		}
 
 		/// <summary>
-		/// This static event shares one handler list across every MainForm instance, with d as its
-		/// backing field.
+		/// This static event shares one handler list across every MainForm instance.
 		/// </summary>
-		public static event System.EventHandler ApplicationExit
-		{
-			// On a static accessor, Synchronized locks on the type, so concurrent add and remove
-			// calls cannot lose a handler while combining.
-			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add
-			{
-				// Delegate.Combine returns value unchanged when d is still null, so the first
-				// subscriber needs no special case.
-				d = (System.EventHandler)System.Delegate.Combine(d, value);
-			}
-			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			remove
-			{
-				// Removing the last handler leaves d null, so anything raising it must check for
-				// null first.
-				d = (System.EventHandler)System.Delegate.Remove(d, value);
-			}
-		}
+		public static event System.EventHandler ApplicationExit;
         
         public MainForm()
 		{
