@@ -26,12 +26,12 @@ namespace FileInspection
             // Count of files that passed every check. It is compared as a string with TOTALFILES
             // to decide whether the batch is archived, so each file type must add to it at most
             // once.
-            int number = 0;
+            int validFileCount = 0;
             try
             {
                 // Collects the names of the file types that passed, each followed by a comma. For
                 // example PR then IN gives "PR,IN,".
-                string str2 = "";
+                string passedFileTypes = "";
                 // Scheme 1 uses short names: a two-letter type code, then validName,
                 // YEAREXTENSION, two more characters and FILEEXTENSION.
                 if (this.FILENAMING == "1")
@@ -40,15 +40,13 @@ namespace FileInspection
                     // the file.
                     while (index < this.strArrFileSequence.Length)
                     {
-                        System.IO.FileSystemInfo[] list;
                         // Finds the files for the current sequence code. Because codes are taken
                         // in array order, PR must come before IN, DN, OT and RT, and IN and OT
                         // must come before AD, for the flags they set to be ready when read.
-                        list = this.di.GetFileSystemInfos(this.strArrFileSequence[index] + this.validName + YEAREXTENSION + "??." + FILEEXTENSION);
+                        System.IO.FileSystemInfo[] list = this.di.GetFileSystemInfos(this.strArrFileSequence[index] + this.validName + YEAREXTENSION + "??." + FILEEXTENSION);
                         for (int i = 0; i < list.Length; i++)
                         {
-                            System.IO.FileInfo file;
-                            file = (System.IO.FileInfo)list[i];
+                            System.IO.FileInfo file = (System.IO.FileInfo)list[i];
                             // Upper- and lower-case codes are both accepted, for each type the
                             // switch below handles.
                             if (file.Name.Contains("AD" + this.validName + YEAREXTENSION) ||
@@ -67,8 +65,8 @@ namespace FileInspection
                                 file.Name.ToUpper().Contains("CL" + this.validName + YEAREXTENSION))
                             {
                                 // A name of any other length is rejected and reported in the mail
-                                // body, and is not validated. Such a file never adds to number, so
-                                // the batch will not be archived.
+                                // body, and is not validated. Such a file never adds to
+                                // validFileCount, so the batch will not be archived.
                                 if (file.Name.Length == 12)
                                 {
                                     switch (this.strArrFileSequence[index])
@@ -110,7 +108,7 @@ namespace FileInspection
                                                         // false, so the count below under flagAD cannot also
                                                         // run for the same file. The retailer file is
                                                         // counted once.
-                                                        number++;
+                                                        validFileCount++;
                                                         // When approval is required, the file is neither
                                                         // split nor counted differently. Only the hash entry
                                                         // is made.
@@ -167,14 +165,14 @@ namespace FileInspection
                                                     // Fewer than three lines is treated as an empty
                                                     // retailer file. That is an error while the sales
                                                     // file holds data.
-                                                    string[] strArray90 = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
-                                                    if (strArray90.Length >= 3)
+                                                    string[] retailerLines = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
+                                                    if (retailerLines.Length >= 3)
                                                     {
                                                         this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect AD file");
                                                         // Counted here, for the case where the sales file
                                                         // has data.
-                                                        number++;
-                                                        str2 += "AD,";
+                                                        validFileCount++;
+                                                        passedFileTypes += "AD,";
                                                         if (this.IsApprovalRequired == false)
                                                         {
                                                             if (this.IsDifferentialImport == true)
@@ -216,8 +214,8 @@ namespace FileInspection
                                                 else if (this.DataFlagOT)
                                                 {
                                                     // When only adjustments have data, the retailer file
-                                                    // is logged and split but not added to number or
-                                                    // str2.
+                                                    // is logged and split but not added to validFileCount or
+                                                    // passedFileTypes.
                                                     this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect AD file");
                                                     if (this.IsApprovalRequired == false)
                                                     {
@@ -268,8 +266,8 @@ namespace FileInspection
                                             if (this.flagPR)
                                             {
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect PR file");
-                                                number++;
-                                                str2 += "PR,";
+                                                validFileCount++;
+                                                passedFileTypes += "PR,";
                                                 if (this.IsApprovalRequired == false)
                                                 {
                                                     if (this.IsDifferentialImport == true)
@@ -338,28 +336,26 @@ namespace FileInspection
                                                 // The name is added as soon as basic validation
                                                 // passes, even if the CSV or unique-invoice check
                                                 // below fails.
-                                                str2 += "IN,";
-                                                string[] strArray6 = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
+                                                passedFileTypes += "IN,";
+                                                string[] salesLines = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
                                                 // Three or more lines marks the sales file as
                                                 // holding data. The retailer check reads this flag
                                                 // later. Once true, it is not reset here.
-                                                if (strArray6.Length >= 3)
+                                                if (salesLines.Length >= 3)
                                                 {
                                                     this.DataflagIN = true;
                                                 }
 
-                                                bool flag = false;
                                                 // Both checks run before the result is tested, so
                                                 // the invoice-uniqueness check runs even when CSV
                                                 // creation fails.
-                                                flag = this.validateAndCreateCSV();
-                                                bool flag2 = false;
-                                                flag2 = this.validateForUniqueInvoice(file.Name.ToString());
+                                                bool salesCodesKnown = this.validateAndCreateCSV();
+                                                bool invoicesUnique = this.validateForUniqueInvoice(file.Name);
                                                 // Sales count only if CSV creation and invoice
                                                 // uniqueness both succeed.
-                                                if (flag && flag2)
+                                                if (salesCodesKnown && invoicesUnique)
                                                 {
-                                                    number++;
+                                                    validFileCount++;
                                                     this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect IN file");
                                                     if (this.IsApprovalRequired == false)
                                                     {
@@ -446,8 +442,8 @@ namespace FileInspection
                                             if (this.flagDN)
                                             {
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect DN file");
-                                                str2 += "DN,";
-                                                number++;
+                                                passedFileTypes += "DN,";
+                                                validFileCount++;
                                                 if (this.IsApprovalRequired == false)
                                                 {
                                                     if (this.IsDifferentialImport == true)
@@ -513,12 +509,12 @@ namespace FileInspection
                                             if (this.flagOT)
                                             {
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect OT file");
-                                                str2 += "OT,";
-                                                number++;
+                                                passedFileTypes += "OT,";
+                                                validFileCount++;
                                                 // Only adjustment files with at least three lines
                                                 // are read back as a table to look for vendor codes.
-                                                string[] strArray18 = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
-                                                if (strArray18.Length >= 3)
+                                                string[] adjustmentLines = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
+                                                if (adjustmentLines.Length >= 3)
                                                 {
                                                     // The ini file must be created before returnTable or
                                                     // ReadCSVToTable reads the file. The CSV path
@@ -526,19 +522,19 @@ namespace FileInspection
                                                     this.txtToDt.iniFileCreationIN(this.FOLDERPATH, file.Name);
                                                     // If FILETYPE is neither "TXT" nor "CSV", this empty
                                                     // table leaves DataFlagOT unchanged.
-                                                    DataTable table = new DataTable();
+                                                    DataTable adjustmentTable = new DataTable();
                                                     if (this.FILETYPE == "TXT")
                                                     {
                                                         // The table is read with the "IN" layout even though
                                                         // this is an adjustment file.
-                                                        table = this.txtToDt.returnTable(this.FOLDERPATH, file.Name,
+                                                        adjustmentTable = this.txtToDt.returnTable(this.FOLDERPATH, file.Name,
                                                             this.DIST_ID, "IN", this.DISTDATEFORMAT);
                                                     }
                                                     else if (this.FILETYPE == "CSV")
                                                     {
                                                         this.txtToDt.iniFileCreationINCSV(this.FOLDERPATH, file.Name,
                                                             this.FIELDSEPARATOR);
-                                                        table = this.txtToDt.ReadCSVToTable(this.FOLDERPATH, file.Name, "IN",
+                                                        adjustmentTable = this.txtToDt.ReadCSVToTable(this.FOLDERPATH, file.Name, "IN",
                                                             this.DISTDATEFORMAT);
                                                     }
 
@@ -547,12 +543,12 @@ namespace FileInspection
                                                     // with "V1" then "" leave DataFlagOT false, and ""
                                                     // then "V1" leave it true. An empty table leaves the
                                                     // flag as it was.
-                                                    for (int j = 0; j < table.Rows.Count; j++)
+                                                    for (int j = 0; j < adjustmentTable.Rows.Count; j++)
                                                     {
                                                         // The "vendorcode" column must exist in the table,
                                                         // or the row lookup throws and the catch ends the
                                                         // import.
-                                                        if (table.Rows[j]["vendorcode"].ToString() == "")
+                                                        if (adjustmentTable.Rows[j]["vendorcode"].ToString() == "")
                                                         {
                                                             this.DataFlagOT = false;
                                                         }
@@ -611,8 +607,8 @@ namespace FileInspection
                                             if (this.flagOS)
                                             {
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect OS file");
-                                                number++;
-                                                str2 += "OS,";
+                                                validFileCount++;
+                                                passedFileTypes += "OS,";
                                                 if (this.IsApprovalRequired == false)
                                                 {
                                                     if (this.IsDifferentialImport == true)
@@ -662,24 +658,23 @@ namespace FileInspection
                                                 if (this.flagIN)
                                                 {
                                                     this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect BL file");
-                                                    str2 += "BL,";
-                                                    string[] strArray21 = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
+                                                    passedFileTypes += "BL,";
+                                                    string[] billLines = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
                                                     // Three or more lines in the bill file also sets the
                                                     // sales data flag, so a bill with rows can enable
                                                     // the retailer check.
-                                                    if (strArray21.Length >= 3)
+                                                    if (billLines.Length >= 3)
                                                     {
                                                         this.DataflagIN = true;
                                                     }
 
-                                                    bool flag3 = false;
                                                     // Bill numbers must be unique for the bill file to
                                                     // be counted. A failed check still records a hash
                                                     // entry, with flagBL still true.
-                                                    flag3 = this.validateForUniqueBILL(file.Name.ToString());
-                                                    if (flag3)
+                                                    bool billsUnique = this.validateForUniqueBILL(file.Name);
+                                                    if (billsUnique)
                                                     {
-                                                        number++;
+                                                        validFileCount++;
                                                         if (this.IsApprovalRequired == false)
                                                         {
                                                             if (this.IsDifferentialImport == true)
@@ -749,8 +744,8 @@ namespace FileInspection
                                                 if (this.flagIN)
                                                 {
                                                     this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect CL file");
-                                                    number++;
-                                                    str2 += "CL,";
+                                                    validFileCount++;
+                                                    passedFileTypes += "CL,";
                                                     if (this.IsApprovalRequired == false)
                                                     {
                                                         if (this.IsDifferentialImport == true)
@@ -810,8 +805,8 @@ namespace FileInspection
                                                 if (this.flagIN)
                                                 {
                                                     this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect RT file");
-                                                    str2 += "RT,";
-                                                    number++;
+                                                    passedFileTypes += "RT,";
+                                                    validFileCount++;
                                                     if (this.IsApprovalRequired == false)
                                                     {
                                                         if (this.IsDifferentialImport == true)
@@ -885,7 +880,7 @@ namespace FileInspection
                     // any file failed, every file stays in place for the next run.
                     foreach (System.IO.FileInfo file2 in di.GetFileSystemInfos("??" + this.validName + YEAREXTENSION + "??." + FILEEXTENSION))
                     {
-                        if (number.ToString() == this.TOTALFILES)
+                        if (validFileCount.ToString() == this.TOTALFILES)
                         {
                             // The copy overwrites an existing archived file of the same name. The
                             // source is deleted only after the copy succeeds; if the copy throws,
@@ -902,15 +897,13 @@ namespace FileInspection
                     // once.
                     while (index < this.strArrFileSequence.Length)
                     {
-                        System.IO.FileSystemInfo[] list;
                         // The type word from strArrFileSequence is part of the search pattern, so
                         // only files of the current type are returned.
-                        list = this.di.GetFileSystemInfos(this.COMPANYALIAS + "_" + this.DIST_ERPCODE + "_" +
-                                                          this.strArrFileSequence[index] + "*." + FILEEXTENSION);
+                        System.IO.FileSystemInfo[] list = this.di.GetFileSystemInfos(this.COMPANYALIAS + "_" + this.DIST_ERPCODE + "_" +
+                                                                                    this.strArrFileSequence[index] + "*." + FILEEXTENSION);
                         for (int i = 0; i < list.Length; i++)
                         {
-                            System.IO.FileInfo file;
-                            file = (System.IO.FileInfo)list[i];
+                            System.IO.FileInfo file = (System.IO.FileInfo)list[i];
                             // This prefix is used to confirm the match. It is compared both
                             // against the upper-cased name and against the name as it stands.
                             string prefix = this.COMPANYALIAS + "_" + this.DIST_ERPCODE + "_" + this.strArrFileSequence[index];
@@ -949,7 +942,7 @@ namespace FileInspection
                                                     // Counted here only when neither sales nor
                                                     // adjustments have data. The second stage below
                                                     // cannot count it again.
-                                                    number++;
+                                                    validFileCount++;
                                                     if (this.IsApprovalRequired == false)
                                                     {
                                                         if (this.IsDifferentialImport == true)
@@ -994,8 +987,8 @@ namespace FileInspection
                                             if (this.DataflagIN)
                                             {
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect RETAILER file");
-                                                number++;
-                                                str2 += "RETAILER,";
+                                                validFileCount++;
+                                                passedFileTypes += "RETAILER,";
                                                 if (this.IsApprovalRequired == false)
                                                 {
                                                     if (this.IsDifferentialImport == true)
@@ -1026,7 +1019,7 @@ namespace FileInspection
                                             else if (this.DataFlagOT)
                                             {
                                                 // When only adjustments have data, the file is split
-                                                // and logged but not counted or added to str2.
+                                                // and logged but not counted or added to passedFileTypes.
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect RETAILER file");
                                                 if (this.IsApprovalRequired == false)
                                                 {
@@ -1072,8 +1065,8 @@ namespace FileInspection
                                         if (this.flagPR)
                                         {
                                             this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect PRODUCT file");
-                                            number++;
-                                            str2 += "PRODUCT,";
+                                            validFileCount++;
+                                            passedFileTypes += "PRODUCT,";
                                             if (this.IsApprovalRequired == false)
                                             {
                                                 if (this.IsDifferentialImport == true)
@@ -1134,23 +1127,21 @@ namespace FileInspection
 
                                         if (this.flagIN)
                                         {
-                                            str2 += "SALE,";
-                                            string[] strArray6 = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
+                                            passedFileTypes += "SALE,";
+                                            string[] salesLines = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
                                             // Three or more lines marks the sales file as holding
                                             // data, which the retailer check reads.
-                                            if (strArray6.Length >= 3)
+                                            if (salesLines.Length >= 3)
                                             {
                                                 this.DataflagIN = true;
                                             }
 
-                                            bool flag = false;
                                             // Both checks run before either result is tested.
-                                            flag = this.validateAndCreateCSV();
-                                            bool flag2 = false;
-                                            flag2 = this.validateForUniqueInvoice(file.Name.ToString());
-                                            if (flag && flag2)
+                                            bool salesCodesKnown = this.validateAndCreateCSV();
+                                            bool invoicesUnique = this.validateForUniqueInvoice(file.Name);
+                                            if (salesCodesKnown && invoicesUnique)
                                             {
-                                                number++;
+                                                validFileCount++;
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect SALE file");
                                                 if (this.IsApprovalRequired == false)
                                                 {
@@ -1229,8 +1220,8 @@ namespace FileInspection
                                         if (this.flagDN)
                                         {
                                             this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect PURCHASE file");
-                                            str2 += "PURCHASE,";
-                                            number++;
+                                            passedFileTypes += "PURCHASE,";
+                                            validFileCount++;
                                             if (this.IsApprovalRequired == false)
                                             {
                                                 if (this.IsDifferentialImport == true)
@@ -1294,35 +1285,35 @@ namespace FileInspection
                                         if (this.flagOT)
                                         {
                                             this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect ADJUSTMENT file");
-                                            str2 += "ADJUSTMENT,";
-                                            number++;
+                                            passedFileTypes += "ADJUSTMENT,";
+                                            validFileCount++;
                                             // Only adjustment files with at least three lines are
                                             // scanned for vendor codes. The same last-row-wins
                                             // rule applies as in scheme 1.
-                                            string[] strArray18 = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
-                                            if (strArray18.Length >= 3)
+                                            string[] adjustmentLines = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
+                                            if (adjustmentLines.Length >= 3)
                                             {
                                                 // The ini file must exist before the table read.
                                                 this.txtToDt.iniFileCreationIN(this.FOLDERPATH, file.Name);
-                                                DataTable table = new DataTable();
+                                                DataTable adjustmentTable = new DataTable();
                                                 if (this.FILETYPE == "TXT")
                                                 {
-                                                    table = this.txtToDt.returnTable(this.FOLDERPATH, file.Name,
+                                                    adjustmentTable = this.txtToDt.returnTable(this.FOLDERPATH, file.Name,
                                                         this.DIST_ID, "IN", this.DISTDATEFORMAT);
                                                 }
                                                 else if (this.FILETYPE == "CSV")
                                                 {
                                                     this.txtToDt.iniFileCreationINCSV(this.FOLDERPATH, file.Name,
                                                         this.FIELDSEPARATOR);
-                                                    table = this.txtToDt.ReadCSVToTable(this.FOLDERPATH, file.Name, "IN",
+                                                    adjustmentTable = this.txtToDt.ReadCSVToTable(this.FOLDERPATH, file.Name, "IN",
                                                         this.DISTDATEFORMAT);
                                                 }
 
                                                 // Only the last row's vendorcode decides DataFlagOT.
                                                 // An empty table leaves it unchanged.
-                                                for (int j = 0; j < table.Rows.Count; j++)
+                                                for (int j = 0; j < adjustmentTable.Rows.Count; j++)
                                                 {
-                                                    if (table.Rows[j]["vendorcode"].ToString() == "")
+                                                    if (adjustmentTable.Rows[j]["vendorcode"].ToString() == "")
                                                     {
                                                         this.DataFlagOT = false;
                                                     }
@@ -1381,8 +1372,8 @@ namespace FileInspection
                                         if (this.flagOS)
                                         {
                                             this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect OUTSTANDING file");
-                                            number++;
-                                            str2 += "OUTSTANDING,";
+                                            validFileCount++;
+                                            passedFileTypes += "OUTSTANDING,";
                                             if (this.IsApprovalRequired == false)
                                             {
                                                 if (this.IsDifferentialImport == true)
@@ -1432,20 +1423,19 @@ namespace FileInspection
                                             if (this.flagIN)
                                             {
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect BILL file");
-                                                str2 += "BILL,";
-                                                string[] strArray21 = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
+                                                passedFileTypes += "BILL,";
+                                                string[] billLines = System.IO.File.ReadAllLines(this.FOLDERPATH + "/" + file.Name);
                                                 // A bill file with three or more lines also sets the
                                                 // sales data flag.
-                                                if (strArray21.Length >= 3)
+                                                if (billLines.Length >= 3)
                                                 {
                                                     this.DataflagIN = true;
                                                 }
 
-                                                bool flag3 = false;
-                                                flag3 = this.validateForUniqueBILL(file.Name.ToString());
-                                                if (flag3)
+                                                bool billsUnique = this.validateForUniqueBILL(file.Name);
+                                                if (billsUnique)
                                                 {
-                                                    number++;
+                                                    validFileCount++;
                                                     if (this.IsApprovalRequired == false)
                                                     {
                                                         if (this.IsDifferentialImport == true)
@@ -1511,8 +1501,8 @@ namespace FileInspection
                                             if (this.flagIN)
                                             {
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect CLOSINGSTOCK file");
-                                                number++;
-                                                str2 += "CLOSINGSTOCK,";
+                                                validFileCount++;
+                                                passedFileTypes += "CLOSINGSTOCK,";
                                                 if (this.IsApprovalRequired == false)
                                                 {
                                                     if (this.IsDifferentialImport == true)
@@ -1574,8 +1564,8 @@ namespace FileInspection
                                             if (this.flagIN)
                                             {
                                                 this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect RETURNS file");
-                                                str2 += "RETURNS,";
-                                                number++;
+                                                passedFileTypes += "RETURNS,";
+                                                validFileCount++;
                                                 if (this.IsApprovalRequired == false)
                                                 {
                                                     if (this.IsDifferentialImport == true)
@@ -1647,7 +1637,7 @@ namespace FileInspection
                     // must equal TOTALFILES.
                     foreach (System.IO.FileInfo file2 in di.GetFileSystemInfos(this.COMPANYALIAS + "_" + this.DIST_ERPCODE + "_*." + FILEEXTENSION))
                     {
-                        if (number.ToString() == this.TOTALFILES)
+                        if (validFileCount.ToString() == this.TOTALFILES)
                         {
                             System.IO.File.Copy(this.FOLDERPATH + "/" + file2.Name, this.WHOLEFILEFOLDERPATH + "/" + file2.Name, true);
                             System.IO.File.Delete(this.FOLDERPATH + "/" + file2.Name);
@@ -1667,7 +1657,7 @@ namespace FileInspection
                         if (this.flagCOMDN)
                         {
                             this.txtToDt.WriteToLogFile("MainForm_Load ", "Perfect COMPANY PURCHASE file");
-                            number++;
+                            validFileCount++;
                             // Only day splitting applies here. There is no approval, differential
                             // or server hash step in this scheme.
                             if (this.SPLITFILEPERIOD == "DAY")
@@ -1675,7 +1665,7 @@ namespace FileInspection
                                     this.dtXMLCompanyPurcahse, "CP");
                         }
 
-                        // Every file is archived, valid or not. Here number only drives logging,
+                        // Every file is archived, valid or not. Here validFileCount only drives logging,
                         // not archiving.
                         System.IO.File.Copy(this.FOLDERPATH + "/" + file2.Name, this.WHOLEFILEFOLDERPATH + "/" + file2.Name, true);
                         System.IO.File.Delete(this.FOLDERPATH + "/" + file2.Name);
