@@ -114,36 +114,34 @@ namespace FileInspection
                         // still gets an empty file, named with the hash of an empty string.
                         foreach (DateTime day in EachDay(dateTimeMinDate, dateTimeMaxDate))
                         {
-                            DateTime dtt = day;
                             System.IO.FileStream fsNew;
                             DirectoryInfo dInnew = new DirectoryInfo(VERIFIEDFOLDERPATH);
                             // int.Parse drops leading zeros, so "007" gives "_7_" in the name. A
                             // non-numeric DIST_ID throws. The trailing "_*" matches an earlier
                             // output for the same day whatever its hash.
-                            string fileName = selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + "_*.txt";
+                            string fileName = selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*.txt";
                             System.IO.FileInfo[] topDirsNew = dInnew.GetFiles(fileName);
                             if (topDirsNew.Length == 0)
                             {
                                 // The file is created without a hash in its name. The hash is only
                                 // known after all its rows are written, and the rename below adds
                                 // it.
-                                fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + ".txt");
+                                fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
                             }
                             else
                             {
                                 // Only the first matching earlier file is deleted before the day
                                 // is written again.
                                 File.Delete(VERIFIEDFOLDERPATH + "\\" + topDirsNew[0].Name);
-                                fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + ".txt");
+                                fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
                             }
                             streamWriter = new System.IO.StreamWriter(fsNew);
                             // The filter compares voucherdate as text against dd/MM/yyyy in the
                             // invariant culture. It must match the form the parser produced, or
                             // the day selects nothing.
-                            DataRow[] drrr = dtInput.Select(" voucherdate = '" + dtt.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC");
-                            foreach (DataRow dRow in drrr)
+                            DataRow[] drrr = dtInput.Select(" voucherdate = '" + day.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC");
+                            foreach (DataRow row in drrr)
                             {
-                                DataRow row = dRow;
                                 for (int i = 0; i < dtCommon.Rows.Count; i++)
                                 {
                                     // Output columns are taken by position. Column i of the row
@@ -164,7 +162,7 @@ namespace FileInspection
                             dataMD5 = getMd5Hash(dataMD5ALL);
                             // File.Move throws if the target already exists. The earlier delete is
                             // what frees the name when the same day is processed again.
-                            File.Move(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + ".txt", VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + "_" + dataMD5 + ".txt");
+                            File.Move(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt", VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + dataMD5 + ".txt");
                             dataMD5ALL = "";
                         }
                     }
@@ -303,27 +301,25 @@ namespace FileInspection
 
                         foreach (DateTime day in EachDay(dateTimeMinDate, dateTimeMaxDate))
                         {
-                            DateTime dtt = day;
                             System.IO.FileStream fsNew;
                             DirectoryInfo dInnew = new DirectoryInfo(VERIFIEDFOLDERPATH);
                             // Earlier output for the day is matched by prefix, and its first match
                             // is replaced.
-                            string fileName = selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + "_*.txt";
+                            string fileName = selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*.txt";
                             System.IO.FileInfo[] topDirsNew = dInnew.GetFiles(fileName);
                             if (topDirsNew.Length == 0)
                             {
-                                fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + ".txt");
+                                fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
                             }
                             else
                             {
                                 File.Delete(VERIFIEDFOLDERPATH + "\\" + topDirsNew[0].Name);
-                                fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + ".txt");
+                                fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
                             }
                             streamWriter = new System.IO.StreamWriter(fsNew);
-                            DataRow[] drrr = dtInput.Select(" voucherdate = '" + dtt.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC");
-                            foreach (DataRow dRow in drrr)
+                            DataRow[] drrr = dtInput.Select(" voucherdate = '" + day.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC");
+                            foreach (DataRow row in drrr)
                             {
-                                DataRow row = dRow;
                                 for (int i = 0; i < dtCommon.Rows.Count; i++)
                                 {
                                     // Fixed-width output is built from CSV input using the same
@@ -339,7 +335,7 @@ namespace FileInspection
                             dataMD5 = getMd5Hash(dataMD5ALL);
                             // The hash goes into the name only after writing, just as in the TXT
                             // branch.
-                            File.Move(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + ".txt", VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + dtt.Date.ToString("yyyyMMdd") + "_" + dataMD5 + ".txt");
+                            File.Move(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt", VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + dataMD5 + ".txt");
                             dataMD5ALL = "";
                         }
                     }

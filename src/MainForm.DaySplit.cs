@@ -102,19 +102,15 @@ namespace FileInspection
                                 dr["DateStr"] = DateTime.ParseExact(dr["voucherdate"].ToString(), DISTDATEFORMAT, CultureInfo.InvariantCulture);
                                 if (dr["vendorcode"].ToString().Contains("'"))
                                 {
-                                    string temp = dr["vendorcode"].ToString();
                                     // Single quotes become a double backtick. dt.Select later
                                     // builds its filter inside quoted literals, so a raw quote
                                     // could break that expression. The rewritten value is also the
                                     // one written to the output.
                                     dr["vendorcode"] = dr["vendorcode"].ToString().Replace("'", "``");
-                                    temp = dr["vendorcode"].ToString();
                                 }
                                 if (dr["productcode"].ToString().Contains("'"))
                                 {
-                                    string temp = dr["productcode"].ToString();
                                     dr["productcode"] = dr["productcode"].ToString().Replace("'", "``");
-                                    temp = dr["productcode"].ToString();
                                 }
                             }
 
@@ -160,9 +156,8 @@ namespace FileInspection
                             // Every calendar day from the first to the last date gets a file,
                             // including days with no rows. Such a file is empty, and its name
                             // carries the checksum of an empty string.
-                            foreach (DateTime day in EachDay(fromDate, toDate))
+                            foreach (DateTime singleDay in EachDay(fromDate, toDate))
                             {
-                                DateTime singleDay = day;
                                 DirectoryInfo subFolder = new DirectoryInfo(VERIFIEDFOLDERPATH);
                                 // Only a file already carrying a checksum suffix for this day is
                                 // looked for. int.Parse drops leading zeros from DIST_ID, so "007"
@@ -187,9 +182,8 @@ namespace FileInspection
                                 // that format, padding included.
                                 DataRow[] drRowsOrdered = dt.Select(" voucherdate = '" + singleDay.Date.ToString(DISTDATEFORMAT, CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
 
-                                foreach (DataRow row in drRowsOrdered)
+                                foreach (DataRow dr in drRowsOrdered)
                                 {
-                                    DataRow dr = row;
                                     for (int index = 0; index < dtCommon.Rows.Count; index++)
                                     {
                                         // Fixed-width output: each column is padded to the WIDTH
@@ -267,9 +261,8 @@ namespace FileInspection
                                 fileStream = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + DateTime.Today.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                             }
                             streamWriter = new StreamWriter(fileStream);
-                            foreach (DataRow row in dt.Rows)
+                            foreach (DataRow dr in dt.Rows)
                             {
-                                DataRow dr = row;
                                 for (int index = 0; index < dtCommon.Rows.Count; index++)
                                 {
                                     workText += dr[index].ToString().PadRight(int.Parse(dtCommon.Rows[index]["WIDTH"].ToString()));
@@ -357,9 +350,7 @@ namespace FileInspection
                                 dr["DateStr"] = DateTime.ParseExact(dr["voucherdate"].ToString(), DISTDATEFORMAT, CultureInfo.InvariantCulture);
                                 if (dr["vendorcode"].ToString().Contains("'"))
                                 {
-                                    string temp = dr["vendorcode"].ToString();
                                     dr["vendorcode"] = dr["vendorcode"].ToString().Replace("'", "``");
-                                    temp = dr["vendorcode"].ToString();
                                 }
                             }
 
@@ -392,9 +383,8 @@ namespace FileInspection
                                 }
                             }
 
-                            foreach (DateTime day in EachDay(fromDate, toDate))
+                            foreach (DateTime singleDay in EachDay(fromDate, toDate))
                             {
-                                DateTime singleDay = day;
                                 DirectoryInfo subFolder = new DirectoryInfo(VERIFIEDFOLDERPATH);
                                 FileInfo[] allExistingFiles = subFolder.GetFiles(selection + "_" + int.Parse(DIST_ID).ToString() + "_" + singleDay.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION);
                                 FileStream fileStream;
@@ -410,9 +400,8 @@ namespace FileInspection
 
                                 streamWriter = new StreamWriter(fileStream);
                                 DataRow[] drRowsOrdered = dt.Select(" voucherdate = '" + singleDay.Date.ToString(DISTDATEFORMAT, CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
-                                foreach (DataRow row in drRowsOrdered)
+                                foreach (DataRow dr in drRowsOrdered)
                                 {
-                                    DataRow dr = row;
                                     for (int index = 0; index < dtCommon.Rows.Count; index++)
                                     {
                                         // Each value is wrapped in COLUMNSEPARATOR and followed by
@@ -463,9 +452,8 @@ namespace FileInspection
                                 fileStream = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + DateTime.Today.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                             }
                             streamWriter = new StreamWriter(fileStream);
-                            foreach (DataRow row in dt.Rows)
+                            foreach (DataRow dr in dt.Rows)
                             {
-                                DataRow dr = row;
                                 for (int index = 0; index < dtCommon.Rows.Count; index++)
                                 {
                                     workText += COLUMNSEPARATOR + dr[index].ToString() + COLUMNSEPARATOR + FIELDSEPARATOR;

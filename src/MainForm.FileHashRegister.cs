@@ -99,10 +99,6 @@ namespace FileInspection
                 }
                 else
                 {
-                    DateTime currentMonth = default(DateTime);
-                    DateTime currentYear = default(DateTime);
-                    currentMonth = System.DateTime.Today;
-                    currentYear = System.DateTime.Today;
 
                     System.Data.Odbc.OdbcCommand odbCommand1 = new System.Data.Odbc.OdbcCommand();
 
@@ -199,11 +195,10 @@ namespace FileInspection
                                         dtData.Columns.Add("SQty", typeof(decimal));
                                         foreach (DataRow dr in dtData.Rows)
                                         {
-                                            DateTime dtdate = default(DateTime);
                                             // A date that does not match DISTDATEFORMAT throws
                                             // into the inner catch. It is logged, and the range
                                             // and sales are left at whatever had been reached.
-                                            dtdate = DateTime.ParseExact(dr["voucherdate"].ToString(), DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture);
+                                            DateTime dtdate = DateTime.ParseExact(dr["voucherdate"].ToString(), DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture);
 
                                             dr["DateStr"] = dtdate;
                                             dr["DateStrMonth"] = dtdate.ToString("MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);

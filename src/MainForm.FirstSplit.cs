@@ -191,23 +191,22 @@ namespace FileInspection
                         {
                             foreach (DateTime day in EachDay(dt, lt))
                             {
-                                DateTime dd = day;
                                 // Looks for any earlier hashed file for this day. Only the first
                                 // match is deleted, so if duplicates exist, older hashed copies of
                                 // the same day remain.
-                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
+                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] myFile = diP.GetFiles(filename);
                                 if (myFile.Length == 0)
                                 {
                                     // The file is first written under an unhashed name and renamed
                                     // only after closing. If an unhashed leftover of that name
                                     // already exists, File.Create overwrites it.
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 else
                                 {
                                     File.Delete(VERIFIEDFOLDERPATH + "\\" + myFile[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 streamWriter = new StreamWriter(fs);
                                 // The filter compares the formatted voucherdate string returned by
@@ -215,10 +214,9 @@ namespace FileInspection
                                 // only if the database function and .NET produce identical text
                                 // for that format, so a format string the two read differently
                                 // yields empty daily files.
-                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + dd.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
-                                foreach (DataRow rs in Rows)
+                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + day.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
+                                foreach (DataRow Row in Rows)
                                 {
-                                    DataRow Row = rs;
                                     for (int i = 0; i < dtXMLSales.Rows.Count; i++)
                                     {
                                         // Columns are taken by position, so the first N query
@@ -242,8 +240,8 @@ namespace FileInspection
                                 // the same hash suffix, so empty files across dates differ only by
                                 // the date part of their name.
                                 strHash = getMd5Hash(strData);
-                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
-                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
+                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
+                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
                                 // File.Move fails if a file with the target name already exists.
                                 File.Move(source, destination);
                                 strData = "";
@@ -253,23 +251,21 @@ namespace FileInspection
                         {
                             foreach (DateTime day in EachDay(dt, lt))
                             {
-                                DateTime dd = day;
-                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
+                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] myFile = diP.GetFiles(filename);
                                 if (myFile.Length == 0)
                                 {
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 else
                                 {
                                     File.Delete(VERIFIEDFOLDERPATH + "\\" + myFile[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 streamWriter = new StreamWriter(fs);
-                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + dd.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
-                                foreach (DataRow rs in Rows)
+                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + day.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
+                                foreach (DataRow Row in Rows)
                                 {
-                                    DataRow Row = rs;
                                     for (int i = 0; i < dtXMLSales.Rows.Count; i++)
                                     {
                                         row = row + COLUMNSEPARATOR + Row[i].ToString() + COLUMNSEPARATOR + FIELDSEPARATOR;
@@ -286,23 +282,21 @@ namespace FileInspection
                                 streamWriter.Close();
                                 fs.Close();
                                 strHash = getMd5Hash(strData);
-                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
-                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
+                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
+                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
                                 File.Move(source, destination);
                                 strData = "";
                             }
                         }
                         #endregion
                         #region move whole sales file to whole file folder
-                        DirectoryInfo d = di;
-                        FileInfo f;
                         // After the daily files are built from the database, the distributor's
                         // whole-year upload file is archived. It is copied with overwrite and then
                         // deleted, which differs from a move when a copy already exists in the
                         // target.
-                        foreach (FileSystemInfo file in d.GetFileSystemInfos(COMPANYALIAS + "_" + dr["ERPCODE"].ToString() + "_SALE." + FILEEXTENSION))
+                        foreach (FileSystemInfo file in di.GetFileSystemInfos(COMPANYALIAS + "_" + dr["ERPCODE"].ToString() + "_SALE." + FILEEXTENSION))
                         {
-                            f = (FileInfo)file;
+                            FileInfo f = (FileInfo)file;
                             // Paths here join with "/" while generated files use "\\". Windows
                             // accepts both.
                             File.Copy(FOLDERPATH + "/" + f.Name, WHOLEFILEFOLDERPATH + "/" + f.Name, true);
@@ -373,25 +367,23 @@ namespace FileInspection
                         {
                             foreach (DateTime day in EachDay(dt, lt))
                             {
-                                DateTime dd = day;
-                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
+                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] myFile = diP.GetFiles(filename);
                                 if (myFile.Length == 0)
                                 {
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 else
                                 {
                                     File.Delete(VERIFIEDFOLDERPATH + "\\" + myFile[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
 
                                 streamWriter = new StreamWriter(fs);
 
-                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + dd.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
-                                foreach (DataRow rs in Rows)
+                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + day.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
+                                foreach (DataRow Row in Rows)
                                 {
-                                    DataRow Row = rs;
                                     for (int i = 0; i < dtXMLPurchase.Rows.Count; i++)
                                     {
                                         row += Row[i].ToString().PadRight(Convert.ToInt32(dtXMLPurchase.Rows[i]["WIDTH"].ToString()));
@@ -403,8 +395,8 @@ namespace FileInspection
                                 streamWriter.Close();
                                 fs.Close();
                                 strHash = getMd5Hash(strData);
-                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
-                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
+                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
+                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
                                 File.Move(source, destination);
                                 strData = "";
                             }
@@ -413,25 +405,23 @@ namespace FileInspection
                         {
                             foreach (DateTime day in EachDay(dt, lt))
                             {
-                                DateTime dd = day;
-                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
+                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] myFile = diP.GetFiles(filename);
                                 if (myFile.Length == 0)
                                 {
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 else
                                 {
                                     File.Delete(VERIFIEDFOLDERPATH + "\\" + myFile[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
 
                                 streamWriter = new StreamWriter(fs);
 
-                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + dd.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
-                                foreach (DataRow rs in Rows)
+                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + day.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
+                                foreach (DataRow Row in Rows)
                                 {
-                                    DataRow Row = rs;
                                     for (int i = 0; i < dtXMLPurchase.Rows.Count; i++)
                                     {
                                         row = row + COLUMNSEPARATOR + Row[i].ToString() + COLUMNSEPARATOR + FIELDSEPARATOR;
@@ -445,19 +435,17 @@ namespace FileInspection
                                 streamWriter.Close();
                                 fs.Close();
                                 strHash = getMd5Hash(strData);
-                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
-                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
+                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
+                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
                                 File.Move(source, destination);
                                 strData = "";
                             }
                         }
                         #endregion
                         #region move whole purchase file to whole file folder
-                        DirectoryInfo d = di;
-                        FileInfo f;
-                        foreach (FileSystemInfo file in d.GetFileSystemInfos(COMPANYALIAS + "_" + dr["ERPCODE"].ToString() + "_PURCHASE." + FILEEXTENSION))
+                        foreach (FileSystemInfo file in di.GetFileSystemInfos(COMPANYALIAS + "_" + dr["ERPCODE"].ToString() + "_PURCHASE." + FILEEXTENSION))
                         {
-                            f = (FileInfo)file;
+                            FileInfo f = (FileInfo)file;
                             File.Copy(FOLDERPATH + "/" + f.Name, WHOLEFILEFOLDERPATH + "/" + f.Name, true);
                             File.Delete(FOLDERPATH + "/" + f.Name);
                         }
@@ -521,24 +509,22 @@ namespace FileInspection
                         {
                             foreach (DateTime day in EachDay(dt, lt))
                             {
-                                DateTime dd = day;
-                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
+                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] myFile = diP.GetFiles(filename);
                                 if (myFile.Length == 0)
                                 {
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 else
                                 {
                                     File.Delete(VERIFIEDFOLDERPATH + "\\" + myFile[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 streamWriter = new StreamWriter(fs);
 
-                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + dd.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
-                                foreach (DataRow rs in Rows)
+                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + day.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
+                                foreach (DataRow Row in Rows)
                                 {
-                                    DataRow Row = rs;
                                     for (int i = 0; i < dtXMLOtherTrans.Rows.Count; i++)
                                     {
                                         row += Row[i].ToString().PadRight(Convert.ToInt32(dtXMLOtherTrans.Rows[i]["WIDTH"].ToString()));
@@ -550,8 +536,8 @@ namespace FileInspection
                                 streamWriter.Close();
                                 fs.Close();
                                 strHash = getMd5Hash(strData);
-                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
-                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
+                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
+                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
                                 File.Move(source, destination);
                                 strData = "";
                             }
@@ -560,24 +546,22 @@ namespace FileInspection
                         {
                             foreach (DateTime day in EachDay(dt, lt))
                             {
-                                DateTime dd = day;
-                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
+                                string filename = FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*." + FILEEXTENSION;
                                 FileInfo[] myFile = diP.GetFiles(filename);
                                 if (myFile.Length == 0)
                                 {
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 else
                                 {
                                     File.Delete(VERIFIEDFOLDERPATH + "\\" + myFile[0].Name);
-                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
+                                    fs = File.Create(VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION);
                                 }
                                 streamWriter = new StreamWriter(fs);
 
-                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + dd.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
-                                foreach (DataRow rs in Rows)
+                                DataRow[] Rows = dtSale.Select(" voucherdate = '" + day.Date.ToString(DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC,vendorcode ASC,productcode ASC,salequantity ASC");
+                                foreach (DataRow Row in Rows)
                                 {
-                                    DataRow Row = rs;
                                     for (int i = 0; i < dtXMLOtherTrans.Rows.Count; i++)
                                     {
                                         row = row + COLUMNSEPARATOR + Row[i].ToString() + COLUMNSEPARATOR + FIELDSEPARATOR;
@@ -591,19 +575,17 @@ namespace FileInspection
                                 streamWriter.Close();
                                 fs.Close();
                                 strHash = getMd5Hash(strData);
-                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
-                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + dd.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
+                                string source = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "." + FILEEXTENSION;
+                                string destination = VERIFIEDFOLDERPATH + "\\" + FILECODE + "_" + Convert.ToInt32(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_" + strHash + "." + FILEEXTENSION;
                                 File.Move(source, destination);
                                 strData = "";
                             }
                         }
                         #endregion
                         #region move whole adjustment file to whole file folder
-                        DirectoryInfo d = di;
-                        FileInfo f;
-                        foreach (FileSystemInfo file in d.GetFileSystemInfos(COMPANYALIAS + "_" + dr["ERPCODE"].ToString() + "_ADJUSTMENT." + FILEEXTENSION))
+                        foreach (FileSystemInfo file in di.GetFileSystemInfos(COMPANYALIAS + "_" + dr["ERPCODE"].ToString() + "_ADJUSTMENT." + FILEEXTENSION))
                         {
-                            f = (FileInfo)file;
+                            FileInfo f = (FileInfo)file;
                             File.Copy(FOLDERPATH + "/" + f.Name, WHOLEFILEFOLDERPATH + "/" + f.Name, true);
                             File.Delete(FOLDERPATH + "/" + f.Name);
                         }

@@ -254,7 +254,6 @@ namespace FileInspection
                                     // is reported as wrong format rather than as an invalid date.
                                     if (dtAll.Rows[iFileRow][iCommonCol].ToString().Length == DISTDATEFORMAT.Length)
                                     {
-                                        string temp = dtAll.Rows[iFileRow][iCommonCol].ToString();
                                         if (!DateTime.TryParseExact(dtAll.Rows[iFileRow][iCommonCol].ToString(), DISTDATEFORMAT, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date))
                                         {
                                             txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Date 1 in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
@@ -321,7 +320,6 @@ namespace FileInspection
                                     // and there is no minimum or post-date rule for them.
                                     if (dtAll.Rows[iFileRow][iCommonCol].ToString().Trim() != "")
                                     {
-                                        string temp = dtAll.Rows[iFileRow][iCommonCol].ToString();
                                         if (dtAll.Rows[iFileRow][iCommonCol].ToString() != "01/01/1900")
                                         {
                                             if (dtAll.Rows[iFileRow][iCommonCol].ToString().Length == DISTDATEFORMAT.Length)
