@@ -50,21 +50,21 @@ namespace FileInspection
                
                 DataTable dtMain = new DataTable();
                 string htmlCode = "";
-                string encodingUsed = "";
+                string encodingName = "";
                 // The file is read once only to learn the encoding the reader settles on after
                 // ReadToEnd; the text itself is thrown away.
                 using (r = new StreamReader(folderpath + "/" + filename, Encoding.Default))
                 {
                     htmlCode = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
-                    encodingUsed = _Detected.WebName;
+                    encodingName = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();
                 htmlCode = "";
                 // Windows-1252 files go to the plain reader, any other detected encoding to the
                 // Unicode reader.
-                if (encodingUsed == "windows-1252")
+                if (encodingName == "windows-1252")
                 {
                     dtMain = txtToDt.ReadCSVToTable(FOLDERPATH, filename, strFileType, DISTDATEFORMAT);
                 }

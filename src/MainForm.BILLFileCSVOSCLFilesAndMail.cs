@@ -58,7 +58,7 @@ namespace FileInspection
             if (blnvalidateHeader)
             {
                 txtToDt.iniFileCreationBILLCSV(FOLDERPATH, filename, FIELDSEPARATOR);
-                String encod;
+                String encodingName;
                 String a = "";
                 // The whole file is read before CurrentEncoding is checked, because the reader
                 // only updates the encoding after it finds a byte-order mark. With no mark it
@@ -68,12 +68,12 @@ namespace FileInspection
                 {
                     a = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
-                    encod = _Detected.WebName;
+                    encodingName = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();
                 a = "";
-                if (encod == "windows-1252")
+                if (encodingName == "windows-1252")
                 {
                     dtint = txtToDt.ReadCSVToTable(FOLDERPATH, filename, strFileType, DISTDATEFORMAT);
                 }
@@ -189,18 +189,18 @@ namespace FileInspection
                 if (strFileType == "CL") txtToDt.iniFileCreationCL(FOLDERPATH, filename);
 
                 DataTable dtint = new DataTable();
-                String encod;
+                String encodingName;
                 String a = "";
                 using (r = new StreamReader((folderpath + "/" + filename), System.Text.Encoding.Default))
                 {
                     a = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
-                    encod = _Detected.WebName;
+                    encodingName = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();
                 a = "";
-                if (encod == "windows-1252")
+                if (encodingName == "windows-1252")
                 {
                     dtint = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                 }
@@ -331,18 +331,18 @@ namespace FileInspection
 
                 if (strFileType == "OS") txtToDt.iniFileCreationOS(FOLDERPATH, filename);
                 DataTable dtint = new DataTable();
-                String encod;
+                String encodingName;
                 String a = "";
                 using (r = new StreamReader((folderpath + "/" + filename), System.Text.Encoding.Default))
                 {
                     a = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
-                    encod = _Detected.WebName;
+                    encodingName = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();
                 a = "";
-                if (encod == "windows-1252")
+                if (encodingName == "windows-1252")
                 {
                     dtint = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                 }
@@ -436,18 +436,18 @@ namespace FileInspection
             if (strFileType == "OS") txtToDt.iniFileCreationOSCSV(FOLDERPATH, filename, FIELDSEPARATOR);
             else if (strFileType == "CL") txtToDt.iniFileCreationCLCSV(FOLDERPATH, filename, FIELDSEPARATOR);
             DataTable dtint = new DataTable();
-            String encod;
+            String encodingName;
             String a = "";
             using (r = new StreamReader((folderpath + "/" + filename), System.Text.Encoding.Default))
             {
                 a = r.ReadToEnd();
                 _Detected = r.CurrentEncoding;
-                encod = _Detected.WebName;
+                encodingName = _Detected.WebName;
             }
             r.Close();
             r.Dispose();
             a = "";
-            if (encod == "windows-1252")
+            if (encodingName == "windows-1252")
             {
                 dtint = txtToDt.ReadCSVToTable(FOLDERPATH, filename, strFileType, DISTDATEFORMAT);
             }

@@ -26,7 +26,7 @@ namespace FileInspection
                 String dataMD5ALL = "";
                 txtToDt.WriteToLogFile("splitFileDaywiseNewNamingBILL ", " called ");
                 DataTable dtInput = new DataTable();
-                string encoded = "";
+                string encodingName = "";
                 string contents = "";
                 // The whole file is read only so that CurrentEncoding reflects any byte order
                 // mark. The text itself is thrown away, and the real parse happens below with the
@@ -35,13 +35,13 @@ namespace FileInspection
                 {
                     contents = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
-                    encoded = _Detected.WebName;
+                    encodingName = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();
                 contents = "";
 
-                if (encoded == "windows-1252")
+                if (encodingName == "windows-1252")
                 {
                     dtInput = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, selection, DISTDATEFORMAT);
                 }
@@ -227,19 +227,19 @@ namespace FileInspection
                     txtToDt.iniFileCreationCLCSV(FOLDERPATH, filename, FIELDSEPARATOR);
 
                 DataTable dtInput = new DataTable();
-                string encoded = "";
+                string encodingName = "";
                 string contents = "";
                 using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.Default))
                 {
                     contents = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
-                    encoded = _Detected.WebName;
+                    encodingName = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();
                 contents = "";
                 // A name other than "windows-1252" sends the file to the Unicode reader.
-                if (encoded == "windows-1252")
+                if (encodingName == "windows-1252")
                 {
                     dtInput = txtToDt.ReadCSVToTable(FOLDERPATH, filename, selection, DISTDATEFORMAT);
                 }

@@ -36,17 +36,17 @@ namespace FileInspection
                     string md5Text = "";
                     txtToDt.WriteToLogFile("splitFileDaywiseNewNaming ", " called ");
                     DataTable dt = new DataTable();
-                    string _Encoding = "";
+                    string encodingName = "";
                     // The reader is opened only to learn the encoding it detected. The content is
                     // thrown away, and the detected WebName chooses which table reader parses the
                     // file.
-                    string content; using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.Default)) { content = r.ReadToEnd(); _Detected = r.CurrentEncoding; _Encoding = _Detected.WebName; }
+                    string content; using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.Default)) { content = r.ReadToEnd(); _Detected = r.CurrentEncoding; encodingName = _Detected.WebName; }
                     r.Close();
                     r.Dispose();
                     content = "";
                     // Only a result of Windows-1252 goes to the plain reader; every other detected
                     // encoding takes the Unicode path.
-                    if (_Encoding == "windows-1252")
+                    if (encodingName == "windows-1252")
                     {
                         dt = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, selection, DISTDATEFORMAT);
                     }
@@ -315,12 +315,12 @@ namespace FileInspection
 
 
                     DataTable dt = new DataTable();
-                    string _Encoding = "";
-                    string content; using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.Default)) { content = r.ReadToEnd(); _Detected = r.CurrentEncoding; _Encoding = _Detected.WebName; }
+                    string encodingName = "";
+                    string content; using (r = new StreamReader(FOLDERPATH + "/" + filename, Encoding.Default)) { content = r.ReadToEnd(); _Detected = r.CurrentEncoding; encodingName = _Detected.WebName; }
                     r.Close();
                     r.Dispose();
                     content = "";
-                    if (_Encoding == "windows-1252")
+                    if (encodingName == "windows-1252")
                     {
                          dt = txtToDt.ReadCSVToTable(FOLDERPATH, filename, selection , DISTDATEFORMAT);
                     }

@@ -35,7 +35,7 @@ namespace FileInspection
                 // "123" becomes "000000000000123". Every query below compares against this padded
                 // form.
                 distId = distId.PadLeft(15, '0');
-                string textEncoding = "";
+                string encodingName = "";
                 string CurrentFileHashCode = "";
                 string LastImportHashCode = "";
                 string lastimportsize = "";
@@ -52,7 +52,7 @@ namespace FileInspection
                 {
                     CurrentFileHashCode = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
-                    textEncoding = _Detected.WebName;
+                    encodingName = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();

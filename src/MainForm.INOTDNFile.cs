@@ -101,7 +101,7 @@ namespace FileInspection
                         else
                             txtToDt.iniFileCreationIN(FOLDERPATH, filename);
 
-                        string fileEncodingType = "";
+                        string encodingName = "";
                         string strLine = "";
                         // This constructor also detects a byte order mark, so CurrentEncoding
                         // after ReadToEnd is the detected encoding, not always Encoding.Default.
@@ -111,12 +111,12 @@ namespace FileInspection
                         {
                             strLine = r.ReadToEnd();
                             _Detected = r.CurrentEncoding;
-                            fileEncodingType = _Detected.WebName;
+                            encodingName = _Detected.WebName;
                         }
                         r.Close();
                         r.Dispose();
                         strLine = "";
-                        if (fileEncodingType == "windows-1252")
+                        if (encodingName == "windows-1252")
                         {
                             dtSALES = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                         }

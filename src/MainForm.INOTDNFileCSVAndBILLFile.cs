@@ -12,12 +12,12 @@ namespace FileInspection
         /// <summary>
         /// Validates one delimited file of type DN, RT, CP or anything else (the else branch)
         /// against the column rules in dtCommon, where row i of dtCommon describes column i of the
-        /// loaded table. It returns true only if no check set b to false, and only then is the
+        /// loaded table. It returns true only if no check set isValid to false, and only then is the
         /// loaded table kept in dtSALES.
         /// </summary>
         public bool validateINOTDNFileCSV(string folderpath, string sales, string filename, DataTable dtCommon, string strFileType)
         {
-            bool b = true;
+            bool isValid = true;
             DateTime minDt = new DateTime(1900, 1, 1);
             try
             {
@@ -56,7 +56,7 @@ namespace FileInspection
 
                 DataTable dtAll = new DataTable();
                 DataView dv = new DataView();
-                if (b)
+                if (isValid)
                 {
                     if (strFileType == "DN")
                         txtToDt.iniFileCreationDNCSV(FOLDERPATH, filename, FIELDSEPARATOR);
@@ -67,7 +67,7 @@ namespace FileInspection
                     else
                         txtToDt.iniFileCreationINCSV(FOLDERPATH, filename, FIELDSEPARATOR);
 
-                    string filerow = "";
+                    string encodingName = "";
                     String s = "";
                     // The reader is created only to learn the file's encoding. CurrentEncoding is
                     // read after ReadToEnd, because it can change from the Default passed in only
@@ -76,14 +76,14 @@ namespace FileInspection
                     {
                         s = r.ReadToEnd();
                         _Detected = r.CurrentEncoding;
-                        filerow = _Detected.WebName;
+                        encodingName = _Detected.WebName;
                     }
                     r.Close();
                     r.Dispose();
                     s = "";
                     // The encoding name decides which loader builds dtAll. Any other name goes to
                     // the Unicode reader.
-                    if (filerow == "windows-1252")
+                    if (encodingName == "windows-1252")
                     {
                         dtAll = txtToDt.ReadCSVToTable(FOLDERPATH, filename, strFileType, DISTDATEFORMAT);
                     }
@@ -120,13 +120,13 @@ namespace FileInspection
 
                 // Columns form the outer loop and rows the inner one, so each rule is checked down
                 // a whole column before the next column. Every break inside the inner check loops
-                // leaves only that loop. The !b test at the end of the row body is what then
+                // leaves only that loop. The !isValid test at the end of the row body is what then
                 // leaves the row loop.
                 for (int iCommonCol = 0; iCommonCol < dtCommon.Rows.Count; iCommonCol++)
                 {
                     for (int iFileRow = 0; iFileRow < dtAll.Rows.Count; iFileRow++)
                     {
-                        bool c = true;
+                        bool checkRow = true;
                         string required = dtCommon.Rows[iCommonCol]["REQUIRED"].ToString();
 
                         string fileval = dtAll.Rows[iFileRow][iCommonCol].ToString().Trim();
@@ -137,8 +137,8 @@ namespace FileInspection
                         {
                             if (required.ToUpper() == "YES")
                             {
-                                c = false;
-                                b = false;
+                                checkRow = false;
+                                isValid = false;
                                 txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Voucher Number is blank at row= " + Convert.ToString(iFileRow + 1));
                                 break;
                             }
@@ -146,7 +146,7 @@ namespace FileInspection
                         }
 
 
-                        if (c == true)
+                        if (checkRow == true)
                         {
                             // The raw value is compared with "YES" exactly here, while the test
                             // above uses ToUpper. So a lower-case "yes" is handled differently by
@@ -155,7 +155,7 @@ namespace FileInspection
                             {
                                 txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Required data blank in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                 MailErrorBody = MailErrorBody + distName + ": Required data blank in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                b = false;
+                                isValid = false;
                                 break;
                             }
                             // The sale check runs once per row, when the column being checked is
@@ -176,14 +176,14 @@ namespace FileInspection
                                     {
                                         txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Sale & Free is 0 at row= " + Convert.ToString(iFileRow + 1));
                                         MailErrorBody = MailErrorBody + distName + ": Sale & Free is 0 at row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                        b = false;
+                                        isValid = false;
                                         break;
                                     }
 
                                 }
                                 else
                                 {
-                                    // This branch logs and mails the problem but leaves b
+                                    // This branch logs and mails the problem but leaves isValid
                                     // unchanged, so the file can still pass.
                                     txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Sale or Free is not Numeric at row= " + Convert.ToString(iFileRow + 1));
                                     MailErrorBody = MailErrorBody + distName + ": Sale or Free is not Numeric at row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
@@ -202,7 +202,7 @@ namespace FileInspection
                                     {
                                         txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Number in " + filename + " is at column=" + dtAll.Columns[int.Parse(strArrVERIFYNUMERIC[i])].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                         MailErrorBody = MailErrorBody + distName + ": Invalid Number in " + filename + " is at column=" + dtAll.Columns[int.Parse(strArrVERIFYNUMERIC[i])].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                        b = false;
+                                        isValid = false;
                                         break;
                                     }
                                 }
@@ -219,7 +219,7 @@ namespace FileInspection
                                     {
                                         txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Number in " + filename + " is at column=" + dtAll.Columns[int.Parse(strArrVERIFYINTEGER[i])].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                         MailErrorBody = MailErrorBody + distName + ": Invalid Number in " + filename + " is at column=" + dtAll.Columns[int.Parse(strArrVERIFYINTEGER[i])].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                        b = false;
+                                        isValid = false;
                                         break;
                                     }
                                 }
@@ -235,7 +235,7 @@ namespace FileInspection
                                     {
                                         txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Decimal Number in " + filename + " is at column=" + dtAll.Columns[int.Parse(strArrVERIFYDECIMAL[i])].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                         MailErrorBody = MailErrorBody + distName + ": Invalid Decimal Number in " + filename + " is at column=" + dtAll.Columns[int.Parse(strArrVERIFYDECIMAL[i])].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                        b = false;
+                                        isValid = false;
                                         break;
                                     }
                                 }
@@ -258,7 +258,7 @@ namespace FileInspection
                                         {
                                             txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Date 1 in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                             MailErrorBody = MailErrorBody + distName + ": Invalid Date 1 in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                            b = false;
+                                            isValid = false;
                                             break;
                                         }
                                         else
@@ -275,7 +275,7 @@ namespace FileInspection
                                                     txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invoice Date 2 in " + filename + " can not be greater than today at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                                     MailErrorBody = MailErrorBody + distName + ": Invalid Date 2 in " + filename + " can not be greater than today at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
                                                     IsPostDatedData = true;
-                                                    b = false;
+                                                    isValid = false;
                                                     break;
                                                 }
                                             }
@@ -295,7 +295,7 @@ namespace FileInspection
                                     {
                                         txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Date 3, not in expected format " + DISTDATEFORMAT + " in " + filename + "  at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                         MailErrorBody = MailErrorBody + distName + ": Invalid Date 3, not in expected format " + DISTDATEFORMAT + " in " + filename + "  at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                        b = false;
+                                        isValid = false;
                                         break;
                                     }
 
@@ -306,7 +306,7 @@ namespace FileInspection
                                     {
                                         txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Date 4, Not allowed date Less than " + dtminIn.ToString("dd/MMM/yyyy") + " in " + filename + "  at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                         MailErrorBody = MailErrorBody + distName + ": Invalid Date 4, Not allowed date Less than " + dtminIn.ToString("dd/MMM/yyyy") + " in " + filename + "  at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                        b = false;
+                                        isValid = false;
                                         break;
                                     }
                                 }
@@ -329,7 +329,7 @@ namespace FileInspection
                                                 {
                                                     txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Date 5 in " + filename + "  at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                                     MailErrorBody = MailErrorBody + distName + ": Invalid Date 5 in " + filename + "  at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                                    b = false;
+                                                    isValid = false;
                                                     break;
                                                 }
                                             }
@@ -337,7 +337,7 @@ namespace FileInspection
                                             {
                                                 txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Date 6, not in expected format " + DISTDATEFORMAT + " in " + filename + "  at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                                 MailErrorBody = MailErrorBody + distName + ": Invalid Date 6, not in expected format " + DISTDATEFORMAT + " in " + filename + "  at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                                b = false;
+                                                isValid = false;
                                                 break;
                                             }
                                         }
@@ -345,13 +345,13 @@ namespace FileInspection
                                 }
                             }
                         }
-                        if (!b)
+                        if (!isValid)
                         {
                             break;
                         }
                     }
                 }
-                if (b)
+                if (isValid)
                 {
                     // dtSALES is replaced only when every check passed. A failed file leaves the
                     // previous table in place.
@@ -361,24 +361,24 @@ namespace FileInspection
             catch (Exception ex)
             {
                 txtToDt.WriteToLogFile("validateINDNOTFileCSV Error ", ex.Message);
-                b = false;
+                isValid = false;
             }
             finally
             {
 
             }
 
-            return b;
+            return isValid;
         }
 
         /// <summary>
         /// Validates a bill file. TXT files are checked here as fixed width and then loaded; CSV
-        /// files are passed to validateBILLFileCSV. For any other FILETYPE no check runs and b
+        /// files are passed to validateBILLFileCSV. For any other FILETYPE no check runs and isValid
         /// stays true.
         /// </summary>
         public bool validateBILLFile(string folderpath, string sales, string filename, DataTable dtCommon, string strFileType)
         {
-            bool b = true;
+            bool isValid = true;
             int width = 0;
             DataTable dtAll = new DataTable();
             DataView dv = new DataView();
@@ -426,7 +426,7 @@ namespace FileInspection
                             {
                                 txtToDt.WriteToLogFile("validate" + strFileType + "File ", filename + " file format not valid, check width at " + line.ToString());
                                 MailErrorBody = MailErrorBody + distName + ": " + filename + " file format not valid, check width at <br/> " + line.ToString() + " <br/>";
-                                b = false;
+                                isValid = false;
                                 break;
                             }
                         }
@@ -437,25 +437,25 @@ namespace FileInspection
 
                 // The table is loaded only if every line had the right width. Otherwise dtAll
                 // stays empty and the checks below have no rows.
-                if (b)
+                if (isValid)
                 {
                     txtToDt.iniFileCreationBILL(FOLDERPATH, filename);
 
 
 
 
-                    string FILEROW = "";
+                    string encodingName = "";
                     String s = "";
                     using (r = new StreamReader(folderpath + "/" + filename, Encoding.Default))
                     {
                         s = r.ReadToEnd();
                         _Detected = r.CurrentEncoding;
-                        FILEROW = _Detected.WebName;
+                        encodingName = _Detected.WebName;
                     }
                     r.Close();
                     r.Dispose();
                     s = "";
-                    if (FILEROW == "windows-1252")
+                    if (encodingName == "windows-1252")
                     {
                         dtAll = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                     }
@@ -488,7 +488,7 @@ namespace FileInspection
                 {
                     for (int iFileRow = 0; iFileRow < dtAll.Rows.Count; iFileRow++)
                     {
-                        bool c = true;
+                        bool checkRow = true;
                         string required = dtCommon.Rows[iCommonCol]["REQUIRED"].ToString();
 
 
@@ -497,24 +497,24 @@ namespace FileInspection
                         // required, unlike the delimited check, which needs REQUIRED to be YES.
                         if (dtAll.Rows[iFileRow]["VOUCHERNUMBER"].ToString() == "" && (fileval == "" || fileval == test_string))
                         {
-                            c = false;
-                            b = false;
+                            checkRow = false;
+                            isValid = false;
                             txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Voucher Number is blank at row= " + Convert.ToString(iFileRow + 1));
                             break;
                         }
                         // Bill rows are checked only for required blanks. No numeric or date
                         // checks are done for them, even though the index lists are built above.
-                        if (c == true)
+                        if (checkRow == true)
                         {
                             if (dtAll.Rows[iFileRow][iCommonCol].ToString().Trim() == "" && dtCommon.Rows[iCommonCol]["REQUIRED"].ToString() == "YES")
                             {
                                 txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Required data blank in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1));
                                 MailErrorBody = MailErrorBody + distName + ": Required data blank in " + filename + " is at column=" + dtAll.Columns[iCommonCol].ColumnName + " : row= " + Convert.ToString(iFileRow + 1) + " <br/> ";
-                                b = false;
+                                isValid = false;
                                 break;
                             }
                         }
-                        if (!b)
+                        if (!isValid)
                         {
                             break;
                         }
@@ -523,15 +523,15 @@ namespace FileInspection
             }
             else if (FILETYPE.ToUpper() == "CSV")
             {
-                b = validateBILLFileCSV(folderpath, sales, filename, dtCommon, strFileType);
+                isValid = validateBILLFileCSV(folderpath, sales, filename, dtCommon, strFileType);
             }
             // dtBILL is set from dtAll only on success. On the CSV path validateBILLFileCSV has
             // already set it, and dtAll is never loaded here.
-            if (b && FILETYPE.ToUpper() == "TXT")
+            if (isValid && FILETYPE.ToUpper() == "TXT")
             {
                 dtBILL = dtAll;
             }
-            return b;
+            return isValid;
         }
     }
 }

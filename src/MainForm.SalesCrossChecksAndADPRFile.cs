@@ -414,14 +414,14 @@ namespace FileInspection
                         txtToDt.iniFileCreationPR(FOLDERPATH, filename);
 
                     String output = "";
-                    String input = "";
+                    String encodingName = "";
 
                     using (r = new StreamReader(folderpath + "/" + filename, System.Text.Encoding.Default))
                     {
                         output = r.ReadToEnd();
                         //Retrieve the encoding that was auto detected.
                         _Detected = r.CurrentEncoding;
-                        input = _Detected.WebName;
+                        encodingName = _Detected.WebName;
                     }
 
                     r.Close();
@@ -431,7 +431,7 @@ namespace FileInspection
                     // The reader auto-detects the encoding from a byte order mark and otherwise
                     // keeps the default. Only a result of Windows-1252 uses the non-Unicode
                     // parser.
-                    if (input == "windows-1252")
+                    if (encodingName == "windows-1252")
                     {
                         resultDT = txtToDt.returnTable(FOLDERPATH, filename, DIST_ID, strFileType, DISTDATEFORMAT);
                     }
