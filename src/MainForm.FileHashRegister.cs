@@ -36,7 +36,7 @@ namespace FileInspection
                 // form.
                 distId = distId.PadLeft(15, '0');
                 string encodingName = "";
-                string CurrentFileHashCode = "";
+                string fileContents = "";
                 string LastImportHashCode = "";
                 string lastimportsize = "";
                 double CM_FileSale = 0;
@@ -50,14 +50,14 @@ namespace FileInspection
                 // on the encoding used to read the file.
                 using (r = new StreamReader(ImportPath + "\\Receive\\" + filename, System.Text.Encoding.Default))
                 {
-                    CurrentFileHashCode = r.ReadToEnd();
+                    fileContents = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
                     encodingName = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();
 
-                string HashCode = getMd5Hash(CurrentFileHashCode);
+                string HashCode = getMd5Hash(fileContents);
 
                 // Only rows whose LastImportDate falls on today's date count. The newest such
                 // row's hash decides whether this is a repeat of today's content. With no row
@@ -177,7 +177,7 @@ namespace FileInspection
                         string minDate = "";
                         string maxDate = "";
                         // An empty file leaves the date range empty and both sales figures at 0.
-                        if (CurrentFileHashCode.ToString() != "")
+                        if (fileContents != "")
                         {
                              if (dtData.Rows.Count > 0)
                             {

@@ -680,8 +680,8 @@ namespace FileInspection
                             foreach (FileSystemInfo file in di.GetFileSystemInfos("PR" + Convert.ToInt32(DIST_ID).ToString().PadLeft(2, '0') + YEAREXTENSION + "??.txt"))
                             {
                                 info = (FileInfo)file;
-                                bool AD_Flag = validateADPRFile(FOLDERPATH, CUSTOMER, info.Name, dtXMLProduct, "PR");
-                                if (AD_Flag)
+                                bool PR_Flag = validateADPRFile(FOLDERPATH, CUSTOMER, info.Name, dtXMLProduct, "PR");
+                                if (PR_Flag)
                                 {
                                     txtToDt.WriteToLogFile("MainForm_Load ", "Perfect AD file");
                                     if (SPLITFILEPERIOD == "DAY") splitFileDaywiseNewNaming(FOLDERPATH, info.Name, Convert.ToInt32(DIST_ID).ToString().PadLeft(2, '0'), dtXMLProduct, "PR");
@@ -698,8 +698,8 @@ namespace FileInspection
                                 foreach (FileSystemInfo file in di.GetFileSystemInfos(COMPANYALIAS + "_" + dr["ERPCODE"].ToString() +"_PRODUCT.txt"))
                                 {
                                     info = (FileInfo)file;
-                                    bool AD_Flag = validateADPRFile(FOLDERPATH, CUSTOMER, info.Name, dtXMLProduct, "PR");
-                                    if (AD_Flag)
+                                    bool PR_Flag = validateADPRFile(FOLDERPATH, CUSTOMER, info.Name, dtXMLProduct, "PR");
+                                    if (PR_Flag)
                                     {
                                         txtToDt.WriteToLogFile("MainForm_Load ", "Perfect PR file");
                                         if (SPLITFILEPERIOD == "DAY") splitFileDaywiseNewNaming(FOLDERPATH, info.Name, Convert.ToInt32(DIST_ID).ToString().PadLeft(2, '0'), dtXMLProduct, "PR");
@@ -714,8 +714,8 @@ namespace FileInspection
                                 foreach (FileSystemInfo file in di.GetFileSystemInfos(COMPANYALIAS + "_" + dr["ERPCODE"].ToString() + "_PRODUCT." + FILEEXTENSION))
                                 {
                                     info = (FileInfo)file;
-                                    bool AD_Flag = validateADPRFileCSV(FOLDERPATH, CUSTOMER, info.Name, dtXMLProduct, "PR");
-                                    if (AD_Flag)
+                                    bool PR_Flag = validateADPRFileCSV(FOLDERPATH, CUSTOMER, info.Name, dtXMLProduct, "PR");
+                                    if (PR_Flag)
                                     {
                                         txtToDt.WriteToLogFile("MainForm_Load ", "Perfect PR file");
                                         if (SPLITFILEPERIOD == "DAY") splitFileDaywiseNewNaming(FOLDERPATH, info.Name, Convert.ToInt32(DIST_ID).ToString().PadLeft(2, '0'), dtXMLProduct, "PR");

@@ -51,17 +51,17 @@ namespace FileInspection
                     conn.Open();
 
                     OdbcCommand Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'FIRSTSPLITIMP'", conn);
-                    object dt = Cmd.ExecuteScalar();
+                    object result = Cmd.ExecuteScalar();
                     // Each required setting follows the same rule. A null or DBNull result marks
                     // the settings as incomplete and appends the ID to strMissingSettings, which
                     // is logged later. Inspection only runs when every one of these settings is
                     // present.
-                    if (dt != null && dt != System.DBNull.Value)
+                    if (result != null && result != System.DBNull.Value)
                     {
                         // Boolean.Parse accepts only "True" or "False", ignoring case and
                         // surrounding spaces. Any other stored text throws a FormatException and
                         // ends the run through the catch block.
-                        firstSplitImport = Boolean.Parse(dt.ToString());
+                        firstSplitImport = Boolean.Parse(result.ToString());
                     }
                     else
                     {
@@ -70,10 +70,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'IFIToolEXEPath'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        IFIToolEXEPath = dt.ToString();
+                        IFIToolEXEPath = result.ToString();
                     }
                     else
                     {
@@ -82,10 +82,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'DateFormat'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        strServerdateFormat = dt.ToString();
+                        strServerdateFormat = result.ToString();
                     }
                     else
                     {
@@ -95,10 +95,10 @@ namespace FileInspection
 
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'LOGFILEMAILID'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        emailIdFromSettings = dt.ToString();
+                        emailIdFromSettings = result.ToString();
                     }
                     else
                     {
@@ -106,15 +106,15 @@ namespace FileInspection
                         strMissingSettings += "LOGFILEMAILID, ";
                     }
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'ADUNKLimit'", conn);
-                    dt = Cmd.ExecuteScalar();
+                    result = Cmd.ExecuteScalar();
                     // An empty string counts as present here and leaves intADUNKLimit at its
                     // current value, so only a missing row or NULL marks the setting as missing. A
                     // non-numeric value throws a FormatException.
-                    if (dt != null && dt != System.DBNull.Value)
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        if (dt.ToString() != string.Empty)
+                        if (result.ToString() != string.Empty)
                         {
-                            intADUNKLimit = int.Parse(dt.ToString());
+                            intADUNKLimit = int.Parse(result.ToString());
                         }
                     }
                     else
@@ -124,12 +124,12 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'PRUNKLimit'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        if (dt.ToString() != string.Empty)
+                        if (result.ToString() != string.Empty)
                         {
-                            intPRUNKLimit = int.Parse(dt.ToString());
+                            intPRUNKLimit = int.Parse(result.ToString());
                         }
                     }
                     else
@@ -139,10 +139,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'IMPORTPATH'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        ImportPath = dt.ToString();
+                        ImportPath = result.ToString();
                     }
                     else
                     {
@@ -159,10 +159,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'InspectedFilePath'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        InspectedFilePath = dt.ToString();
+                        InspectedFilePath = result.ToString();
                     }
                     else
                     {
@@ -182,10 +182,10 @@ namespace FileInspection
 
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'RECEIVEPATH'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        ReceiveFinalPath = dt.ToString();
+                        ReceiveFinalPath = result.ToString();
                     }
                     else
                     {
@@ -200,10 +200,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'ApprovalRequired'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        IsApprovalRequired = Boolean.Parse(dt.ToString());
+                        IsApprovalRequired = Boolean.Parse(result.ToString());
                     }
                     else
                     {
@@ -213,10 +213,10 @@ namespace FileInspection
 
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'IsDifferentialImport'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        IsDifferentialImport = Boolean.Parse(dt.ToString());
+                        IsDifferentialImport = Boolean.Parse(result.ToString());
                     }
                     else
                     {
@@ -226,10 +226,10 @@ namespace FileInspection
 
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'RejectedFilePath'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        RejectedFilePath = dt.ToString();
+                        RejectedFilePath = result.ToString();
                     }
                     else
                     {
@@ -244,10 +244,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT NAME FROM SETTINGS WHERE ID = 'CMP_PRIMARYFILE'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        strCMP_PRIMARYFILE = dt.ToString();
+                        strCMP_PRIMARYFILE = result.ToString();
                     }
                     else
                     {
@@ -259,10 +259,10 @@ namespace FileInspection
                     // procedure exist in the database. A count of 0 marks the settings incomplete.
                     // A null result is not counted as missing.
                     Cmd = new OdbcCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE  TABLE_NAME = 'FileTypeMaster'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        if (int.Parse(dt.ToString()) == 0)
+                        if (int.Parse(result.ToString()) == 0)
                         {
                             flagAllSettings = false;
                             strMissingSettings += "Table:FileTypeMaster, ";
@@ -270,10 +270,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE  TABLE_NAME = 'DistributorFileTypeSettings'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        if (int.Parse(dt.ToString()) == 0)
+                        if (int.Parse(result.ToString()) == 0)
                         {
                             flagAllSettings = false;
                             strMissingSettings += "Table:DistributorFileTypeSettings, ";
@@ -281,10 +281,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE  TABLE_NAME = 'FileWiseHashCode'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        if (int.Parse(dt.ToString()) == 0)
+                        if (int.Parse(result.ToString()) == 0)
                         {
                             flagAllSettings = false;
                             strMissingSettings += "Table:FileWiseHashCode, ";
@@ -292,10 +292,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE  TABLE_NAME = 'SPLITFILEINFO'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        if (int.Parse(dt.ToString()) == 0)
+                        if (int.Parse(result.ToString()) == 0)
                         {
                             flagAllSettings = false;
                             strMissingSettings += "Table:SPLITFILEINFO, ";
@@ -303,10 +303,10 @@ namespace FileInspection
                     }
 
                     Cmd = new OdbcCommand("select COUNT(*) from sys.procedures where NAME='prUpdateFileImportApproval'", conn);
-                    dt = Cmd.ExecuteScalar();
-                    if (dt != null && dt != System.DBNull.Value)
+                    result = Cmd.ExecuteScalar();
+                    if (result != null && result != System.DBNull.Value)
                     {
-                        if (int.Parse(dt.ToString()) == 0)
+                        if (int.Parse(result.ToString()) == 0)
                         {
                             flagAllSettings = false;
                             strMissingSettings += "Proceudre:prUpdateFileImportApproval, ";
@@ -496,12 +496,12 @@ namespace FileInspection
                                         }
                                         if (FILENAMING == "1")
                                         {
-                                            validName = int.Parse(DIST_ID).ToString().PadLeft(2, '0').ToString();
+                                            validName = int.Parse(DIST_ID).ToString().PadLeft(2, '0');
                                             // Naming 1 matches two characters, then the two-digit
                                             // id, then YEAREXTENSION, then two more characters.
                                             // For example, id 7, year extension "24" and extension
                                             // "txt" give the pattern "??0724??.txt".
-                                            noOfFiles = di.GetFiles("??" + int.Parse(DIST_ID).ToString().PadLeft(2, '0').ToString() + YEAREXTENSION + "??." + FILEEXTENSION).Length;
+                                            noOfFiles = di.GetFiles("??" + int.Parse(DIST_ID).ToString().PadLeft(2, '0') + YEAREXTENSION + "??." + FILEEXTENSION).Length;
                                         }
                                         else if (FILENAMING == "2")
                                         {
