@@ -91,8 +91,8 @@ namespace FileInspection
                             // voucherdate is read by fixed position as dd/MM/yyyy: day from chars
                             // 0-1, month from 3-4, year from 6-9. Any other layout throws here or
                             // gives a wrong date.
-                            DateTime ddd = new DateTime(Convert.ToInt32(rw["voucherdate"].ToString().Substring(6, 4), 10), Convert.ToInt32(rw["voucherdate"].ToString().Substring(3, 2), 10), Convert.ToInt32(rw["voucherdate"].ToString().Substring(0, 2), 10));
-                            rw["DateStr"] = ddd;
+                            DateTime voucherDate = new DateTime(Convert.ToInt32(rw["voucherdate"].ToString().Substring(6, 4), 10), Convert.ToInt32(rw["voucherdate"].ToString().Substring(3, 2), 10), Convert.ToInt32(rw["voucherdate"].ToString().Substring(0, 2), 10));
+                            rw["DateStr"] = voucherDate;
                         }
                         // The earliest and latest dates set the range of output files. The column
                         // is only a helper and is removed again before the rows are written.
@@ -115,13 +115,13 @@ namespace FileInspection
                         foreach (DateTime day in EachDay(dateTimeMinDate, dateTimeMaxDate))
                         {
                             System.IO.FileStream fsNew;
-                            DirectoryInfo dInnew = new DirectoryInfo(VERIFIEDFOLDERPATH);
+                            DirectoryInfo subFolder = new DirectoryInfo(VERIFIEDFOLDERPATH);
                             // int.Parse drops leading zeros, so "007" gives "_7_" in the name. A
                             // non-numeric DIST_ID throws. The trailing "_*" matches an earlier
                             // output for the same day whatever its hash.
                             string fileName = selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*.txt";
-                            System.IO.FileInfo[] topDirsNew = dInnew.GetFiles(fileName);
-                            if (topDirsNew.Length == 0)
+                            System.IO.FileInfo[] allExistingFiles = subFolder.GetFiles(fileName);
+                            if (allExistingFiles.Length == 0)
                             {
                                 // The file is created without a hash in its name. The hash is only
                                 // known after all its rows are written, and the rename below adds
@@ -132,15 +132,15 @@ namespace FileInspection
                             {
                                 // Only the first matching earlier file is deleted before the day
                                 // is written again.
-                                File.Delete(VERIFIEDFOLDERPATH + "\\" + topDirsNew[0].Name);
+                                File.Delete(VERIFIEDFOLDERPATH + "\\" + allExistingFiles[0].Name);
                                 fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
                             }
                             streamWriter = new System.IO.StreamWriter(fsNew);
                             // The filter compares voucherdate as text against dd/MM/yyyy in the
                             // invariant culture. It must match the form the parser produced, or
                             // the day selects nothing.
-                            DataRow[] drrr = dtInput.Select(" voucherdate = '" + day.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC");
-                            foreach (DataRow row in drrr)
+                            DataRow[] drRowsOrdered = dtInput.Select(" voucherdate = '" + day.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC");
+                            foreach (DataRow row in drRowsOrdered)
                             {
                                 for (int i = 0; i < dtCommon.Rows.Count; i++)
                                 {
@@ -282,8 +282,8 @@ namespace FileInspection
                         foreach (DataRow rw in dtInput.Rows)
                         {
                             // voucherdate is assumed to be dd/MM/yyyy here as well.
-                            DateTime ddd = new DateTime(Convert.ToInt32(rw["voucherdate"].ToString().Substring(6, 4), 10), Convert.ToInt32(rw["voucherdate"].ToString().Substring(3, 2), 10), Convert.ToInt32(rw["voucherdate"].ToString().Substring(0, 2), 10));
-                            rw["DateStr"] = ddd;
+                            DateTime voucherDate = new DateTime(Convert.ToInt32(rw["voucherdate"].ToString().Substring(6, 4), 10), Convert.ToInt32(rw["voucherdate"].ToString().Substring(3, 2), 10), Convert.ToInt32(rw["voucherdate"].ToString().Substring(0, 2), 10));
+                            rw["DateStr"] = voucherDate;
                         }
                         string mindate = Convert.ToDateTime(dtInput.Compute("MIN(DateStr)", "").ToString()).Date.ToString("dd/MMM/yyyy");
                         string maxdate = Convert.ToDateTime(dtInput.Compute("MAX(DateStr)", "").ToString()).Date.ToString("dd/MMM/yyyy");
@@ -302,23 +302,23 @@ namespace FileInspection
                         foreach (DateTime day in EachDay(dateTimeMinDate, dateTimeMaxDate))
                         {
                             System.IO.FileStream fsNew;
-                            DirectoryInfo dInnew = new DirectoryInfo(VERIFIEDFOLDERPATH);
+                            DirectoryInfo subFolder = new DirectoryInfo(VERIFIEDFOLDERPATH);
                             // Earlier output for the day is matched by prefix, and its first match
                             // is replaced.
                             string fileName = selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + "_*.txt";
-                            System.IO.FileInfo[] topDirsNew = dInnew.GetFiles(fileName);
-                            if (topDirsNew.Length == 0)
+                            System.IO.FileInfo[] allExistingFiles = subFolder.GetFiles(fileName);
+                            if (allExistingFiles.Length == 0)
                             {
                                 fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
                             }
                             else
                             {
-                                File.Delete(VERIFIEDFOLDERPATH + "\\" + topDirsNew[0].Name);
+                                File.Delete(VERIFIEDFOLDERPATH + "\\" + allExistingFiles[0].Name);
                                 fsNew = File.Create(VERIFIEDFOLDERPATH + "\\" + selection + "_" + int.Parse(DIST_ID).ToString() + "_" + day.Date.ToString("yyyyMMdd") + ".txt");
                             }
                             streamWriter = new System.IO.StreamWriter(fsNew);
-                            DataRow[] drrr = dtInput.Select(" voucherdate = '" + day.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC");
-                            foreach (DataRow row in drrr)
+                            DataRow[] drRowsOrdered = dtInput.Select(" voucherdate = '" + day.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "'", "vouchernumber ASC,voucherdate ASC");
+                            foreach (DataRow row in drRowsOrdered)
                             {
                                 for (int i = 0; i < dtCommon.Rows.Count; i++)
                                 {

@@ -277,8 +277,8 @@ namespace FileInspection
                                         // strArrValidDates, from 1 January of the first year to 31
                                         // December of the second. Non-numeric years throw into the
                                         // catch.
-                                        DateTime dt1x = new DateTime(Int32.Parse(strArrValidDates[0]), 1, 1);
-                                        DateTime dt2x = new DateTime(Int32.Parse(strArrValidDates[1]), 12, 31);
+                                        DateTime firstAllowedDate = new DateTime(Int32.Parse(strArrValidDates[0]), 1, 1);
+                                        DateTime lastAllowedDate = new DateTime(Int32.Parse(strArrValidDates[1]), 12, 31);
                                         // The text must be as long as DISTDATEFORMAT before it is
                                         // parsed, e.g. the format "ddMMyyyy" needs exactly 8
                                         // characters.
@@ -326,7 +326,7 @@ namespace FileInspection
                                         // testdate is set here. Both bounds are included, e.g.
                                         // years 2020 and 2024 accept 1 January 2020 through 31
                                         // December 2024.
-                                        if (testdate.Date < dt1x.Date || testdate.Date > dt2x.Date)
+                                        if (testdate.Date < firstAllowedDate.Date || testdate.Date > lastAllowedDate.Date)
                                         {
                                             txtToDt.WriteToLogFile("validate" + strFileType + "File ", "Invalid Date, not in valid Date Range in " + filename + "  at column=" + dtSALES.Columns[j].ColumnName + " : row= " + Convert.ToString(i + 1));
                                             MailErrorBody = MailErrorBody + distName+": Invalid Date, not in valid Date Range in " + filename + "  at column=" + dtSALES.Columns[j].ColumnName + " : row= " + Convert.ToString(i + 1) + " <br/> ";
@@ -340,8 +340,8 @@ namespace FileInspection
                                 {
                                     if (strArrDATEVERIFY[k] == j.ToString())
                                     {
-                                        DateTime dt1x = new DateTime(Int32.Parse(strArrValidDates[0]), 1, 1);
-                                        DateTime dt2x = new DateTime(Int32.Parse(strArrValidDates[1]), 12, 31);
+                                        DateTime firstAllowedDate = new DateTime(Int32.Parse(strArrValidDates[0]), 1, 1);
+                                        DateTime lastAllowedDate = new DateTime(Int32.Parse(strArrValidDates[1]), 12, 31);
                                         // DATE columns accept a blank value and the exact text
                                         // "01/01/1900" without parsing. DATE columns get no range
                                         // check and no future-date check; those apply to
