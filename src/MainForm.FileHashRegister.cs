@@ -35,7 +35,6 @@ namespace FileInspection
                 // "123" becomes "000000000000123". Every query below compares against this padded
                 // form.
                 distId = distId.PadLeft(15, '0');
-                string encodingName = "";
                 string fileContents = "";
                 string LastImportHashCode = "";
                 string lastimportsize = "";
@@ -52,7 +51,6 @@ namespace FileInspection
                 {
                     fileContents = r.ReadToEnd();
                     _Detected = r.CurrentEncoding;
-                    encodingName = _Detected.WebName;
                 }
                 r.Close();
                 r.Dispose();
